@@ -1,0 +1,208 @@
+#region Using directives
+
+using System;
+using System.IO;
+using System.Xml;
+#endregion
+
+namespace ed2service
+{
+    public class GlobalSettings
+    {
+        /* SETTINGS FIELDS */
+        public int m_sED2_Server_Current; //Current Url index
+        public System.Collections.ArrayList m_sED2_ServerList = new System.Collections.ArrayList(); //Urls list
+        public string m_sFromSMS; //Email, where messages from sms: will go
+        public string m_sED2_ServerTmp;
+        public string m_sPROXY_Server; //Proxy server
+        public string m_sPROXY_User; //Proxy user
+        public string m_sPROXY_Password; //Proxy password
+        public string m_sBackUpFolder; //folder for backup, if it is not empty
+        public string m_SettingFileName; //filename of settings
+        public int m_iReceivePeriod = 60; //Period of querys
+        public int m_iTimeOut = 100000; //Timeout of query
+        public int m_iProxyPort; //Proxy port
+        public bool m_bUseProxy; //Use Proxy of no
+        public bool m_bShowPopup; //Show popup error message
+        public bool m_bBackUpMessages; //Back up message
+        public bool m_bUseLog; //Use log
+        public bool m_bUseNTLM; //Use NTLM on Proxy
+        public bool m_bShowEdMSG; //Show edMSG.txt message        
+        public bool m_bExitFromApplicationifError; //if true then service stop query of messages       
+
+        public EdOperatorList edOperatorList;
+
+        public bool m_bUseMailServer; // Use MailServer
+        public bool m_bUseMAILLog; // Use MAILLog
+
+        public int m_iSMTPPort = 25; // Port SMTP Server
+        public int m_iPOPPort = 110; // Port POP Server
+
+        public System.Collections.ArrayList m_alUsers = new System.Collections.ArrayList();
+        
+        public String GetCurrentED2Server(int nUserID)
+        {
+            // nUserID is an index into m_alUsers and must be in range, or ArrayList throws. An
+            // empty operator name means the user has no server.
+            if (((edUser)m_alUsers[nUserID]).edOperatorName != "")
+            {
+                EdOperator edOp = edOperatorList.GetOperatorByName(((edUser)m_alUsers[nUserID]).edOperatorName);
+
+                // edOp is not checked for null. An operator name not found in operators.xml throws
+                // here instead of returning the text below.
+                return edOp.currentURL + edOp.urlPoint;
+            }
+            else return "ED2 server not found";
+        }
+
+        //Increase error attempt count of ED2 server
+        public void increaseServerAttemtCount(int nUserID)
+        {
+            if (((edUser)m_alUsers[nUserID]).edOperatorName != "")
+            {
+                // The ref argument refreshes the user's edOperator from the list before the count
+                // is touched. The counter therefore lives on whatever object that call leaves in
+                // the user.
+                edOperatorList.GetOperatorByName(((edUser)m_alUsers[nUserID]).edOperatorName, ref (((edUser)m_alUsers[nUserID]).edOperator));
+                ((edUser)m_alUsers[nUserID]).edOperator.errorConnectionCount++;
+            }
+        }
+
+        //Clear error attempt count of ED2 server
+        public void clearServerAttemtCount(int nUserID)
+        {
+            if (((edUser)m_alUsers[nUserID]).edOperatorName != "")
+            {
+                edOperatorList.GetOperatorByName(((edUser)m_alUsers[nUserID]).edOperatorName, ref (((edUser)m_alUsers[nUserID]).edOperator));
+                ((edUser)m_alUsers[nUserID]).edOperator.errorConnectionCount = 0;
+            }
+        }
+
+        //Change url of ED2 server
+        public void ChangeED2Server(int nUserID)
+        {
+            if (((edUser)m_alUsers[nUserID]).edOperatorName != "")
+            {
+                edOperatorList.GetOperatorByName(((edUser)m_alUsers[nUserID]).edOperatorName, ref (((edUser)m_alUsers[nUserID]).edOperator));
+                ((edUser)m_alUsers[nUserID]).edOperator.GetNextUrl();
+            }
+        }
+
+        //Need Change URL of ED2 server?
+        public bool NeedChangeServer(int nUserID)
+        {
+            if (((edUser)m_alUsers[nUserID]).edOperatorName != "")
+            {
+                edOperatorList.GetOperatorByName(((edUser)m_alUsers[nUserID]).edOperatorName, ref (((edUser)m_alUsers[nUserID]).edOperator));
+                // A switch is needed only after the count exceeds maxAttempt, not when it equals
+                // it. With maxAttempt 3, the fourth failure triggers it. A single-URL operator
+                // never switches.
+                if ((((edUser)m_alUsers[nUserID]).edOperator.errorConnectionCount > ((edUser)m_alUsers[nUserID]).edOperator.maxAttempt) && ((edUser)m_alUsers[nUserID]).edOperator.urlList.Count>1)
+                    return true;
+                else return false;
+            }
+            else return false;
+        }
+        public GlobalSettings(string n_StartPath)
+        {
+            // Both files are resolved against the start path. The operator list is built here,
+            // while settings.xml is read only by LoadSettings.
+            edOperatorList = new EdOperatorList(Path.Combine(n_StartPath,"operators.xml"));
+            m_SettingFileName = Path.Combine(n_StartPath,"settings.xml");
+            m_bExitFromApplicationifError = false;
+        }
+
+        //Load settins from n_Settingfilename file
+        public void LoadSettings()
+        {
+            XmlDocument docSettings = new XmlDocument();
+            // A null resolver stops the settings file from pulling in external DTDs or entities.
+            docSettings.XmlResolver = null;
+            // A missing or malformed file is swallowed. The document stays empty and the field
+            // defaults remain in force.
+            try
+            {
+                docSettings.Load(m_SettingFileName);
+            }
+            catch
+            {
+            }
+            // Item(1) assumes the root element is the second top-level node, after an XML
+            // declaration. A file without a declaration has its root at index 0, so every setting
+            // here is skipped.
+            if (docSettings.ChildNodes.Count > 0)
+            {
+                // Any Parse failure aborts all the remaining settings, including the users. The
+                // fields already assigned keep their new values.
+                try
+                {
+                    // A missing RECEIVEPERIOD gives 20, not the field initializer 60. A file that
+                    // loads but lacks this element changes the period.
+                    if (docSettings.ChildNodes.Item(1)["RECEIVEPERIOD"] != null) m_iReceivePeriod = Int32.Parse(docSettings.ChildNodes.Item(1)["RECEIVEPERIOD"].InnerText); 
+                    else m_iReceivePeriod = 20;
+
+                    // A missing TIMEOUT gives 1000000, ten times the field initializer 100000.
+                    if (docSettings.ChildNodes.Item(1)["TIMEOUT"] != null) m_iTimeOut = Int32.Parse(docSettings.ChildNodes.Item(1)["TIMEOUT"].InnerText); 
+                    else m_iTimeOut = 1000000;
+
+                    // Settings without an else branch keep their current value when the element is
+                    // absent, so calling this again does not reset them.
+                    if (docSettings.ChildNodes.Item(1)["USEPROXY"] != null) m_bUseProxy = Boolean.Parse(docSettings.ChildNodes.Item(1)["USEPROXY"].InnerText);
+                    if (docSettings.ChildNodes.Item(1)["PROXYPORT"] != null) m_iProxyPort = Int32.Parse(docSettings.ChildNodes.Item(1)["PROXYPORT"].InnerText);
+                    if (docSettings.ChildNodes.Item(1)["PROXYSERVER"] != null) m_sPROXY_Server = docSettings.ChildNodes.Item(1)["PROXYSERVER"].InnerText;
+                    if (docSettings.ChildNodes.Item(1)["PROXYUSER"] != null) m_sPROXY_User = docSettings.ChildNodes.Item(1)["PROXYUSER"].InnerText;
+                    if (docSettings.ChildNodes.Item(1)["PROXYPASSWORD"] != null) m_sPROXY_Password = docSettings.ChildNodes.Item(1)["PROXYPASSWORD"].InnerText;
+                    if (docSettings.ChildNodes.Item(1)["ISBACKUPMESSAGES"] != null) m_bBackUpMessages = Boolean.Parse(docSettings.ChildNodes.Item(1)["ISBACKUPMESSAGES"].InnerText);
+                    if (docSettings.ChildNodes.Item(1)["BACKUPFOLDER"] != null) m_sBackUpFolder = docSettings.ChildNodes.Item(1)["BACKUPFOLDER"].InnerText;
+                    if (docSettings.ChildNodes.Item(1)["SHOWPOPUP"] != null) m_bShowPopup = Boolean.Parse(docSettings.ChildNodes.Item(1)["SHOWPOPUP"].InnerText);
+                    if (docSettings.ChildNodes.Item(1)["USELOG"] != null) m_bUseLog = Boolean.Parse(docSettings.ChildNodes.Item(1)["USELOG"].InnerText);
+                    if (docSettings.ChildNodes.Item(1)["USENTLM"] != null) m_bUseNTLM = Boolean.Parse(docSettings.ChildNodes.Item(1)["USENTLM"].InnerText);
+                    if (docSettings.ChildNodes.Item(1)["SHOWEDMSG"] != null) m_bShowEdMSG = Boolean.Parse(docSettings.ChildNodes.Item(1)["SHOWEDMSG"].InnerText);
+                    if (docSettings.ChildNodes.Item(1)["USEMAILSERVER"] != null) m_bUseMailServer = Boolean.Parse(docSettings.ChildNodes.Item(1)["USEMAILSERVER"].InnerText);
+                    if (docSettings.ChildNodes.Item(1)["SMTPPORT"] != null) m_iSMTPPort = Int32.Parse(docSettings.ChildNodes.Item(1)["SMTPPORT"].InnerText);
+                    if (docSettings.ChildNodes.Item(1)["POPPORT"] != null) m_iPOPPort = Int32.Parse(docSettings.ChildNodes.Item(1)["POPPORT"].InnerText);
+                    if (docSettings.ChildNodes.Item(1)["USEMAILLOG"] != null) m_bUseMAILLog = Boolean.Parse(docSettings.ChildNodes.Item(1)["USEMAILLOG"].InnerText);
+
+                    // Users are cleared before they are read, so a parse error in any earlier
+                    // setting leaves the previous user list untouched. An error partway through
+                    // USERS leaves only the users read so far.
+                    m_alUsers.Clear();
+                    if (docSettings.ChildNodes.Item(1)["USERS"] != null)
+                    {
+                        for (int i = 0; i < docSettings.ChildNodes.Item(1)["USERS"].ChildNodes.Count; i++)
+                        {
+                            // NAME, PASSW, NOTACTIVE, INPATH and OUTPATH are required. If one is
+                            // absent, InnerText on null throws and ends loading at this user.
+                            // OPERATOR, DESCRIPTION and PARTIPIANTID default to "".
+                            m_alUsers.Add(
+                                new edUser(
+                                    docSettings.ChildNodes.Item(1)["USERS"].ChildNodes[i]["NAME"].InnerText,
+                                    docSettings.ChildNodes.Item(1)["USERS"].ChildNodes[i]["PASSW"].InnerText,
+                                    Boolean.Parse(docSettings.ChildNodes.Item(1)["USERS"].ChildNodes[i]["NOTACTIVE"].InnerText),
+                                    docSettings.ChildNodes.Item(1)["USERS"].ChildNodes[i]["INPATH"].InnerText,
+                                    docSettings.ChildNodes.Item(1)["USERS"].ChildNodes[i]["OUTPATH"].InnerText,
+                                    ((docSettings.ChildNodes.Item(1)["USERS"].ChildNodes[i]["OPERATOR"] == null) ? "" : docSettings.ChildNodes.Item(1)["USERS"].ChildNodes[i]["OPERATOR"].InnerText),
+                                    ((docSettings.ChildNodes.Item(1)["USERS"].ChildNodes[i]["DESCRIPTION"] == null) ? "" : docSettings.ChildNodes.Item(1)["USERS"].ChildNodes[i]["DESCRIPTION"].InnerText),
+                                    ((docSettings.ChildNodes.Item(1)["USERS"].ChildNodes[i]["PARTIPIANTID"] == null) ? "" : docSettings.ChildNodes.Item(1)["USERS"].ChildNodes[i]["PARTIPIANTID"].InnerText)
+                                    )
+                                );
+                        }
+                    }
+
+                }
+                catch {/* If error then may be txt format ..But only one user ..So txt format is not supported for Service*/}
+            }
+        }
+
+        //Include \ at end of string iStr if needed
+        String IncludeTrBackslash(String iStr)
+        {
+            iStr = iStr.Trim();
+            // An empty or all-blank string stays empty rather than becoming a lone backslash. For
+            // example, " C:\in " becomes "C:\in\".
+            if ((iStr.Length > 0) && (iStr.Substring(iStr.Length - 1, 1) != @"\")) { iStr = iStr + @"\"; }
+            return iStr;
+        }
+    }
+
+}

@@ -1,0 +1,49 @@
+using System.ServiceProcess;
+using ICSharpCode.SharpZipLib.Zip;
+
+namespace ed2service
+{
+    /// <summary>
+    /// Holds one account's settings; fields are public and set directly or through the
+    /// constructors.
+    /// </summary>
+    class ed2user
+    {
+        public string m_sUserName;
+        public string m_sUserPassword;
+        public string m_sInFolder;
+        public string m_sOutFolder;
+        public string m_sMailSender;
+        public string m_sMobilePhone;
+        public string m_sEDSERVER;
+        public bool m_bIsActive;
+        public bool m_bIsSMSActive;
+        public int m_iSMSSendTimeOut;
+
+        /// <summary>
+        /// Leaves every string null, both flags false and the timeout zero, so callers must fill
+        /// fields before use.
+        /// </summary>
+        public ed2user()
+        {
+        }
+
+        /// <summary>
+        /// Arguments are positional and many are adjacent strings, so a swapped in and out folder
+        /// still compiles.
+        /// </summary>
+        public ed2user(string n_sUserName, string n_sUserPassword, bool n_bIsActive, string n_sInFolder, string n_sOutFolder, string n_sMailSender, bool n_bIsSMSActive, int n_iSMSSendTimeOut, string n_sMobilePhone, string n_sEDSERVER)
+        {
+            m_sUserName = n_sUserName;
+            m_sUserPassword = n_sUserPassword;
+            m_bIsActive = n_bIsActive;
+            m_sOutFolder = n_sOutFolder;
+            m_sInFolder = n_sInFolder;
+            m_sMailSender = n_sMailSender;
+            m_bIsSMSActive = n_bIsSMSActive;
+            m_iSMSSendTimeOut = n_iSMSSendTimeOut;
+            m_sMobilePhone = n_sMobilePhone;
+            m_sEDSERVER = n_sEDSERVER;
+        }
+    }
+}
