@@ -4,6 +4,7 @@ using System.Xml;
 using System.Collections;
 
 using System.IO;
+using ed2sender;
 
 
 namespace ed2service

@@ -120,4 +120,12 @@ namespace ed2service
             LogTime = DateTime.Now.ToString("HH:mm:ss");
         }
     }
+
+    public static class LogExtension
+    {
+        public static void Log(this string text, params object[] args)
+        {
+            LogWriter.Instance.WriteToLog(string.Format(text, args));
+        }
+    }
 }

@@ -10,6 +10,7 @@ namespace ed2service
     using ICSharpCode.SharpZipLib.Zip;
     using ICSharpCode.SharpZipLib.GZip;
     using System.Threading;
+    using ed2sender;
 
     public class ed2service
     {

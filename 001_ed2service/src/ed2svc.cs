@@ -19,6 +19,7 @@ namespace ed2service
         public ed2svc()
         {
             InitializeComponent();
+            InitService();
         }
 
         protected override void OnStart(string[] args)

@@ -1,3 +1,4 @@
+using ed2service;
 namespace ed2sender
 {
     public class edUser
