@@ -383,7 +383,7 @@ namespace ed2service
                 return false;
             }
 
-            Config.Instance.clearServerAttemtCount(0);
+            Config.Instance.clearServerAttemtCount(currentUser);
             if (response.StatusDescription == "OK")
             {
                 string res;

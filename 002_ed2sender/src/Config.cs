@@ -3,7 +3,7 @@ using System.IO;
 using System.Xml;
 using System.Collections;
 using System.Windows.Forms;
-using ed2;
+using ed2service;
 namespace ed2sender
 {
   public class Config
@@ -24,7 +24,7 @@ namespace ed2sender
     public string m_sED2_ServerTmp;
     
     
-    public ArrayList userList = new ArrayList();
+    public System.Collections.Generic.List<edUser> userList = new System.Collections.Generic.List<edUser>();
 
     public EdOperatorList edOperatorList;
     

@@ -521,9 +521,9 @@ namespace ed2sender
                 Config.Instance.increaseServerAttemtCount(currentUser);
                 return false;
             }
-            // The attempt count is cleared for index 0, not for the current user, on any response
-            // that did not throw.
-            Config.Instance.clearServerAttemtCount(0);
+            // The attempt count of the current user's operator is cleared on any response that did
+            // not throw.
+            Config.Instance.clearServerAttemtCount(currentUser);
 
             if (resp.StatusDescription == "OK")
             {

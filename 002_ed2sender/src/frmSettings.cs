@@ -1,0 +1,48 @@
+using System;
+using System.Windows.Forms;
+
+namespace ed2sender
+{
+    /// <summary>
+    /// The settings screen: Config.SetSetttingsToForm fills it, OK copies it back through
+    /// Config.SetSettingsToClass and writes settings.xml, Cancel closes it without saving.
+    /// </summary>
+    public partial class frmSettings : Form
+    {
+        public frmSettings()
+        {
+            InitializeComponent();
+            imageList.Images.Add("user", Properties.Resources._1316161686_001_05);
+            imageList.Images.Add("server", Properties.Resources._1316161702_001_06);
+            Config.Instance.SetSetttingsToForm(this);
+        }
+
+        private void chkHavaAProxy_CheckedChanged(object sender, EventArgs e)
+        {
+            grpProxy.Enabled = chkHavaAProxy.Checked;
+        }
+
+        private void btnAddUser_Click(object sender, EventArgs e)
+        {
+            int row = dataGridViewUsers.Rows.Add();
+            dataGridViewUsers["userImageColumn", row].Value = imageList.Images["user"];
+            dataGridViewUsers["isActiveColumn", row].Value = false;
+            dataGridViewUsers["serverImageColumn", row].Value = imageList.Images["server"];
+        }
+
+        private void btnOK_Click(object sender, EventArgs e)
+        {
+            try
+            {
+                Config.Instance.SetSettingsToClass(this);
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("Проверьте заполнение настроек: " + ex.Message, "Настройка программы", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                return;
+            }
+            Config.Instance.SaveSettings();
+            DialogResult = DialogResult.OK;
+        }
+    }
+}
