@@ -85,7 +85,7 @@ namespace ed2service
                 if (useZip)
                 {
                     req.Headers.Add("Content-Encoding: gzip");
-                    req.Headers.Add("User-Agent: xmlsign2+gzip");
+                    req.UserAgent = "xmlsign2+gzip";
                 }
             }
             catch (Exception ex)

@@ -26,9 +26,9 @@ namespace ed2service
         {
             // The folder must exist before logDir is used, since each log flush opens files inside
             // it.
-            if (!Directory.Exists(AppDomain.CurrentDomain.BaseDirectory + "LOG_SVC"))
-                Directory.CreateDirectory(AppDomain.CurrentDomain.BaseDirectory + "LOG_SVC");
-            LogWriter.logDir = AppDomain.CurrentDomain.BaseDirectory + "LOG_SVC\\";
+            if (!Directory.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "LOG_SVC")))
+                Directory.CreateDirectory(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "LOG_SVC"));
+            LogWriter.logDir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "LOG_SVC") + "\\";
             "Старт службы".Log();
 
             Config.Instance.LoadSettings();

@@ -811,7 +811,7 @@ namespace ed2sender
                 if (useZip)
                 {
                     req.Headers.Add("Content-Encoding: gzip");
-                    req.Headers.Add("User-Agent: xmlsign2+gzip");
+                    req.UserAgent = "xmlsign2+gzip";
                 }
             }
             catch (Exception ex)
