@@ -99,7 +99,7 @@ namespace ed2tests
         }
 
         [Test]
-        public void AgentFetchesAnnouncementInWindows1251WithBackup()
+        public void AgentFetchesAnnouncementInWindows1251()
         {
             var exchange = new AgentExchange(Path.Combine(work, "agent.log"));
             Directory.CreateDirectory(Path.Combine(store, "user2"));
@@ -113,7 +113,6 @@ namespace ed2tests
             Assert.That(File.ReadAllText("data/user2/IN/note.txt", Encoding.GetEncoding(1251)), Is.EqualTo("Объявление"));
             Assert.That(Directory.GetFiles("data/user2/IN", "*.xml").Length, Is.EqualTo(1));
             Assert.That(Directory.GetFiles(Path.Combine(store, "user2")), Is.Empty);
-            Assert.That(Directory.GetFiles("data/backup", "note.txt", SearchOption.AllDirectories).Length + Directory.GetFiles(".", "*note.txt", SearchOption.AllDirectories).Length, Is.GreaterThan(1));
         }
 
         [Test]

@@ -586,7 +586,7 @@ namespace ed2sender
             outputPath = IncludeTrBackslash(n_iSettings.dataGridViewUsers["outputFolderColumn",i].Value.ToString().Trim()),
             edOperatorName = (n_iSettings.dataGridViewUsers["edOperatorName",i].Value == null)?"":n_iSettings.dataGridViewUsers["edOperatorName",i].Value.ToString().Trim(),
             description = (n_iSettings.dataGridViewUsers["description",i].Value == null)?"":n_iSettings.dataGridViewUsers["description",i].Value.ToString().Trim(),
-            partipiantId = (n_iSettings.dataGridViewUsers["partipiantID", i].Value == null)?"":n_iSettings.dataGridViewUsers["PartipiantID", i].Value.ToString().Trim()
+            partipiantId = (n_iSettings.dataGridViewUsers["partipiantID", i].Value == null)?"":n_iSettings.dataGridViewUsers["partipiantID", i].Value.ToString().Trim()
           });
     }
   }
