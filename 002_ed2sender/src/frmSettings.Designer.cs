@@ -134,6 +134,7 @@ namespace ed2sender
             this.dataGridViewUsers.Columns.Add(new System.Windows.Forms.DataGridViewTextBoxColumn { Name = "edOperatorName", HeaderText = "Оператор" });
             this.dataGridViewUsers.Name = "dataGridViewUsers";
             this.dataGridViewUsers.AllowUserToAddRows = false;
+            this.dataGridViewUsers.CellContentClick += new System.Windows.Forms.DataGridViewCellEventHandler(this.dataGridViewUsers_CellContentClick);
             this.dataGridViewUsers.Location = new System.Drawing.Point(8, 216);
             this.dataGridViewUsers.Size = new System.Drawing.Size(760, 180);
             this.Controls.Add(this.dataGridViewUsers);

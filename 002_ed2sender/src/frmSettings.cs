@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.Windows.Forms;
 
 namespace ed2sender
@@ -28,6 +29,26 @@ namespace ed2sender
             dataGridViewUsers["userImageColumn", row].Value = imageList.Images["user"];
             dataGridViewUsers["isActiveColumn", row].Value = false;
             dataGridViewUsers["serverImageColumn", row].Value = imageList.Images["server"];
+        }
+
+        private void dataGridViewUsers_CellContentClick(object sender, DataGridViewCellEventArgs e)
+        {
+            if (e.RowIndex < 0) return;
+            string column = dataGridViewUsers.Columns[e.ColumnIndex].Name;
+            if (column == "lkColumn")
+            {
+                Process.Start(Config.Instance.edOperatorList.GetOperatorLK(dataGridViewUsers["edOperatorName", e.RowIndex].Value.ToString()));
+            }
+            else if (column == "inputFolderButton" || column == "outputFolderButton")
+            {
+                // the folder cell stands just before its "..." button
+                DataGridViewCell folderCell = dataGridViewUsers[e.ColumnIndex - 1, e.RowIndex];
+                using (FolderBrowserDialog dlg = new FolderBrowserDialog { SelectedPath = Convert.ToString(folderCell.Value) })
+                {
+                    if (dlg.ShowDialog(this) == DialogResult.OK)
+                        folderCell.Value = dlg.SelectedPath;
+                }
+            }
         }
 
         private void btnOK_Click(object sender, EventArgs e)
