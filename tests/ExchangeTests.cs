@@ -59,9 +59,11 @@ namespace ed2tests
             var exchange = new SvcExchange();
             Out("user1", "a1.XML", "Привет");
             Out("user1", "a2.XML", "second");
+            File.WriteAllText("data/user1/OUT/bad.ZIP", "not an archive");
             exchange.currentUser = 0;
             exchange.ReadOutAndSend();
-            Assert.That(Directory.GetFiles("data/user1/OUT"), Is.Empty);
+            // With backups off, an archive that does not unpack stays where it was.
+            Assert.That(Directory.GetFiles("data/user1/OUT").Select(Path.GetFileName), Is.EqualTo(new[] { "bad.ZIP" }));
             exchange.currentUser = 1;
             Assert.That(exchange.CheckList(), Is.True);
             exchange.GetDocsAndWriteIn();
@@ -81,6 +83,48 @@ namespace ed2tests
             Assert.That(exchange.CheckList(), Is.False);
             Assert.That(File.Exists("data/user3/OUT/c1.XML"));
             Assert.That(((svc::ed2sender.edUser)SvcConfig.Instance.m_alUsers[2]).edOperator.errorConnectionCount, Is.GreaterThan(0));
+        }
+
+        [Test]
+        public void ServiceSettingsLoadPastBadValuesAndWithoutDeclaration()
+        {
+            var cfg = SvcConfig.Instance;
+            string text = File.ReadAllText(Path.Combine(Bin, "settings.xml"));
+            text = text.Substring(text.IndexOf("<SETTINGS>")).Replace("<TIMEOUT>10000", "<TIMEOUT>ten").Replace("<NAME>user1</NAME>", "");
+            File.WriteAllText(Path.Combine(work, "svc_settings.xml"), text);
+            cfg.m_SettingFileName = Path.Combine(work, "svc_settings.xml");
+            cfg.m_bUseZip = false;
+            try
+            {
+                cfg.LoadSettings();
+                Assert.That(cfg.timeOut, Is.EqualTo(10000));
+                Assert.That(cfg.m_bUseZip, Is.True);
+                Assert.That(cfg.m_alUsers.Cast<svc::ed2sender.edUser>().Select(u => u.userName), Is.EqualTo(new[] { "user2", "user3" }));
+            }
+            finally
+            {
+                cfg.m_SettingFileName = Path.Combine(Bin, "settings.xml");
+                cfg.LoadSettings();
+            }
+        }
+
+        [Test]
+        public void ServiceUserWithUnknownOperatorLeavesTheOthersRunning()
+        {
+            var exchange = new SvcExchange();
+            var first = (svc::ed2sender.edUser)SvcConfig.Instance.m_alUsers[0];
+            first.edOperatorName = "UNKNOWN";
+            first.edOperator = null;
+            Out("user2", "b1.XML", "two");
+            try
+            {
+                typeof(SvcExchange).GetMethod("MainProcedure", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(exchange, null);
+                Assert.That(Directory.GetFiles("data/user2/OUT"), Is.Empty);
+            }
+            finally
+            {
+                SvcConfig.Instance.LoadSettings();
+            }
         }
 
         [Test]

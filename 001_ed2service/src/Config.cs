@@ -94,11 +94,12 @@ namespace ed2service
         public String GetCurrentED2Server(int nUserID)
         {
             // nUserID is an index into m_alUsers, not a user ID; an index out of range throws. A
-            // user without an operator gets this literal text instead of a URL.
+            // user without an operator, or with one missing from operators.xml, gets this literal
+            // text instead of a URL.
             if (((edUser)m_alUsers[nUserID]).edOperatorName != "")
             {
                 EdOperator op = edOperatorList.GetOperatorByName(((edUser)m_alUsers[nUserID]).edOperatorName);
-                return op.currentURL + op.urlPoint;
+                if (op != null) return op.currentURL + op.urlPoint;
             }
 
             return "ED2 server not found";
@@ -113,8 +114,9 @@ namespace ed2service
             {
                 // The operator is fetched into the user's edOperator by ref before its counter
                 // changes, so the count lives on that stored object.
-                edOperatorList.GetOperatorByName(((edUser)m_alUsers[nUserID]).edOperatorName, ref ((edUser)m_alUsers[nUserID]).edOperator);
-                ((edUser)m_alUsers[nUserID]).edOperator.errorConnectionCount++;
+                // An operator missing from operators.xml has no counter to change.
+                if (edOperatorList.GetOperatorByName(((edUser)m_alUsers[nUserID]).edOperatorName, ref ((edUser)m_alUsers[nUserID]).edOperator))
+                    ((edUser)m_alUsers[nUserID]).edOperator.errorConnectionCount++;
             }
         }
 
@@ -191,63 +193,85 @@ namespace ed2service
             if (xdoc.ChildNodes.Count <= 0)
                 return;
 
-            // Item(1) takes the second top-level node as the root, so the file must begin with an
-            // XML declaration. One try covers everything: the first value that fails to parse
-            // stops all later elements and users from loading.
+            // A value that fails to parse is logged and leaves its field as it was; a user that
+            // cannot be read is logged and skipped, and the later settings and users still load.
             try
             {
                 // Missing elements give 20 and 1000000, not the field initializers 60 and 100000.
-                if (xdoc.ChildNodes.Item(1)["RECEIVEPERIOD"] != null) receivePeriod = int.Parse(xdoc.ChildNodes.Item(1)["RECEIVEPERIOD"].InnerText); else receivePeriod = 20;
-                if (xdoc.ChildNodes.Item(1)["TIMEOUT"] != null) timeOut = int.Parse(xdoc.ChildNodes.Item(1)["TIMEOUT"].InnerText); else timeOut = 1000000;
+                if (xdoc.DocumentElement["RECEIVEPERIOD"] != null) receivePeriod = ParseSetting(xdoc.DocumentElement["RECEIVEPERIOD"], receivePeriod, int.Parse); else receivePeriod = 20;
+                if (xdoc.DocumentElement["TIMEOUT"] != null) timeOut = ParseSetting(xdoc.DocumentElement["TIMEOUT"], timeOut, int.Parse); else timeOut = 1000000;
 
                 // Absent elements keep the value already in the field.
-                if (xdoc.ChildNodes.Item(1)["USEPROXY"] != null) m_bUseProxy = bool.Parse(xdoc.ChildNodes.Item(1)["USEPROXY"].InnerText);
-                if (xdoc.ChildNodes.Item(1)["USETLS"] != null) m_bUseTLS = bool.Parse(xdoc.ChildNodes.Item(1)["USETLS"].InnerText);
-                if (xdoc.ChildNodes.Item(1)["PROXYPORT"] != null) m_iProxyPort = int.Parse(xdoc.ChildNodes.Item(1)["PROXYPORT"].InnerText);
-                if (xdoc.ChildNodes.Item(1)["PROXYSERVER"] != null) m_sPROXY_Server = xdoc.ChildNodes.Item(1)["PROXYSERVER"].InnerText;
-                if (xdoc.ChildNodes.Item(1)["PROXYUSER"] != null) m_sPROXY_User = xdoc.ChildNodes.Item(1)["PROXYUSER"].InnerText;
-                if (xdoc.ChildNodes.Item(1)["PROXYPASSWORD"] != null) m_sPROXY_Password = xdoc.ChildNodes.Item(1)["PROXYPASSWORD"].InnerText;
-                if (xdoc.ChildNodes.Item(1)["ISBACKUPMESSAGES"] != null) m_bBackUpMessages = bool.Parse(xdoc.ChildNodes.Item(1)["ISBACKUPMESSAGES"].InnerText);
-                if (xdoc.ChildNodes.Item(1)["BACKUPFOLDER"] != null) m_sBackUpFolder = xdoc.ChildNodes.Item(1)["BACKUPFOLDER"].InnerText;
-                if (xdoc.ChildNodes.Item(1)["SHOWPOPUP"] != null) m_bShowPopup = bool.Parse(xdoc.ChildNodes.Item(1)["SHOWPOPUP"].InnerText);
-                if (xdoc.ChildNodes.Item(1)["USELOG"] != null) m_bUseLog = bool.Parse(xdoc.ChildNodes.Item(1)["USELOG"].InnerText);
-                if (xdoc.ChildNodes.Item(1)["USENTLM"] != null) m_bUseNTLM = bool.Parse(xdoc.ChildNodes.Item(1)["USENTLM"].InnerText);
+                if (xdoc.DocumentElement["USEPROXY"] != null) m_bUseProxy = ParseSetting(xdoc.DocumentElement["USEPROXY"], m_bUseProxy, bool.Parse);
+                if (xdoc.DocumentElement["USETLS"] != null) m_bUseTLS = ParseSetting(xdoc.DocumentElement["USETLS"], m_bUseTLS, bool.Parse);
+                if (xdoc.DocumentElement["PROXYPORT"] != null) m_iProxyPort = ParseSetting(xdoc.DocumentElement["PROXYPORT"], m_iProxyPort, int.Parse);
+                if (xdoc.DocumentElement["PROXYSERVER"] != null) m_sPROXY_Server = xdoc.DocumentElement["PROXYSERVER"].InnerText;
+                if (xdoc.DocumentElement["PROXYUSER"] != null) m_sPROXY_User = xdoc.DocumentElement["PROXYUSER"].InnerText;
+                if (xdoc.DocumentElement["PROXYPASSWORD"] != null) m_sPROXY_Password = xdoc.DocumentElement["PROXYPASSWORD"].InnerText;
+                if (xdoc.DocumentElement["ISBACKUPMESSAGES"] != null) m_bBackUpMessages = ParseSetting(xdoc.DocumentElement["ISBACKUPMESSAGES"], m_bBackUpMessages, bool.Parse);
+                if (xdoc.DocumentElement["BACKUPFOLDER"] != null) m_sBackUpFolder = xdoc.DocumentElement["BACKUPFOLDER"].InnerText;
+                if (xdoc.DocumentElement["SHOWPOPUP"] != null) m_bShowPopup = ParseSetting(xdoc.DocumentElement["SHOWPOPUP"], m_bShowPopup, bool.Parse);
+                if (xdoc.DocumentElement["USELOG"] != null) m_bUseLog = ParseSetting(xdoc.DocumentElement["USELOG"], m_bUseLog, bool.Parse);
+                if (xdoc.DocumentElement["USENTLM"] != null) m_bUseNTLM = ParseSetting(xdoc.DocumentElement["USENTLM"], m_bUseNTLM, bool.Parse);
                 // INFOLDER is stored in m_OutFolder and OUTFOLDER in m_InFolder; readers must use
                 // them that way.
-                if (xdoc.ChildNodes.Item(1)["INFOLDER"] != null) m_OutFolder = xdoc.ChildNodes.Item(1)["INFOLDER"].InnerText;
-                if (xdoc.ChildNodes.Item(1)["OUTFOLDER"] != null) m_InFolder = xdoc.ChildNodes.Item(1)["OUTFOLDER"].InnerText;
-                if (xdoc.ChildNodes.Item(1)["USEZIP"] != null) m_bUseZip = bool.Parse(xdoc.ChildNodes.Item(1)["USEZIP"].InnerText);
-                if (xdoc.ChildNodes.Item(1)["SHOWEDMSG"] != null) m_bShowEdMSG = bool.Parse(xdoc.ChildNodes.Item(1)["SHOWEDMSG"].InnerText);
-                if (xdoc.ChildNodes.Item(1)["USEMAILSERVER"] != null) m_bUseMailServer = bool.Parse(xdoc.ChildNodes.Item(1)["USEMAILSERVER"].InnerText);
-                if (xdoc.ChildNodes.Item(1)["SMTPPORT"] != null) m_iSMTPPort = int.Parse(xdoc.ChildNodes.Item(1)["SMTPPORT"].InnerText);
-                if (xdoc.ChildNodes.Item(1)["POPPORT"] != null) m_iPOPPort = int.Parse(xdoc.ChildNodes.Item(1)["POPPORT"].InnerText);
-                if (xdoc.ChildNodes.Item(1)["USEMAILLOG"] != null) m_bUseMAILLog = bool.Parse(xdoc.ChildNodes.Item(1)["USEMAILLOG"].InnerText);
+                if (xdoc.DocumentElement["INFOLDER"] != null) m_OutFolder = xdoc.DocumentElement["INFOLDER"].InnerText;
+                if (xdoc.DocumentElement["OUTFOLDER"] != null) m_InFolder = xdoc.DocumentElement["OUTFOLDER"].InnerText;
+                if (xdoc.DocumentElement["USEZIP"] != null) m_bUseZip = ParseSetting(xdoc.DocumentElement["USEZIP"], m_bUseZip, bool.Parse);
+                if (xdoc.DocumentElement["SHOWEDMSG"] != null) m_bShowEdMSG = ParseSetting(xdoc.DocumentElement["SHOWEDMSG"], m_bShowEdMSG, bool.Parse);
+                if (xdoc.DocumentElement["USEMAILSERVER"] != null) m_bUseMailServer = ParseSetting(xdoc.DocumentElement["USEMAILSERVER"], m_bUseMailServer, bool.Parse);
+                if (xdoc.DocumentElement["SMTPPORT"] != null) m_iSMTPPort = ParseSetting(xdoc.DocumentElement["SMTPPORT"], m_iSMTPPort, int.Parse);
+                if (xdoc.DocumentElement["POPPORT"] != null) m_iPOPPort = ParseSetting(xdoc.DocumentElement["POPPORT"], m_iPOPPort, int.Parse);
+                if (xdoc.DocumentElement["USEMAILLOG"] != null) m_bUseMAILLog = ParseSetting(xdoc.DocumentElement["USEMAILLOG"], m_bUseMAILLog, bool.Parse);
 
-                // Users are cleared before the reload, so a parse failure midway leaves only the
-                // users read so far.
+                // Users are cleared before the reload.
                 m_alUsers.Clear();
 
-                if (xdoc.ChildNodes.Item(1)["USERS"] != null)
-                    for (int i = 0; i < xdoc.ChildNodes.Item(1)["USERS"].ChildNodes.Count; i++)
+                if (xdoc.DocumentElement["USERS"] != null)
+                    for (int i = 0; i < xdoc.DocumentElement["USERS"].ChildNodes.Count; i++)
                     {
                         // Every child of USERS must be an element with NAME, PASSW, NOTACTIVE,
                         // INPATH and OUTPATH; OPERATOR, DESCRIPTION and PARTIPIANTID default to
-                        // empty. NOTACTIVE is stored in isActiveUser unchanged.
-                        m_alUsers.Add(new edUser()
+                        // empty; a child without them is logged and skipped. NOTACTIVE is stored in
+                        // isActiveUser unchanged.
+                        try
                         {
-                            userName = xdoc.ChildNodes.Item(1)["USERS"].ChildNodes[i]["NAME"].InnerText,
-                            userPassword = xdoc.ChildNodes.Item(1)["USERS"].ChildNodes[i]["PASSW"].InnerText,
-                            isActiveUser = bool.Parse(xdoc.ChildNodes.Item(1)["USERS"].ChildNodes[i]["NOTACTIVE"].InnerText),
-                            inputFolder = xdoc.ChildNodes.Item(1)["USERS"].ChildNodes[i]["INPATH"].InnerText,
-                            outputPath = xdoc.ChildNodes.Item(1)["USERS"].ChildNodes[i]["OUTPATH"].InnerText,
-                            edOperatorName = xdoc.ChildNodes.Item(1)["USERS"].ChildNodes[i]["OPERATOR"] == null ? "" : xdoc.ChildNodes.Item(1)["USERS"].ChildNodes[i]["OPERATOR"].InnerText,
-                            description = xdoc.ChildNodes.Item(1)["USERS"].ChildNodes[i]["DESCRIPTION"] == null ? "" : xdoc.ChildNodes.Item(1)["USERS"].ChildNodes[i]["DESCRIPTION"].InnerText,
-                            partipiantId = xdoc.ChildNodes.Item(1)["USERS"].ChildNodes[i]["PARTIPIANTID"] == null ? "" : xdoc.ChildNodes.Item(1)["USERS"].ChildNodes[i]["PARTIPIANTID"].InnerText
-                        });
+                            m_alUsers.Add(new edUser()
+                            {
+                                userName = xdoc.DocumentElement["USERS"].ChildNodes[i]["NAME"].InnerText,
+                                userPassword = xdoc.DocumentElement["USERS"].ChildNodes[i]["PASSW"].InnerText,
+                                isActiveUser = ParseSetting(xdoc.DocumentElement["USERS"].ChildNodes[i]["NOTACTIVE"], false, bool.Parse),
+                                inputFolder = xdoc.DocumentElement["USERS"].ChildNodes[i]["INPATH"].InnerText,
+                                outputPath = xdoc.DocumentElement["USERS"].ChildNodes[i]["OUTPATH"].InnerText,
+                                edOperatorName = xdoc.DocumentElement["USERS"].ChildNodes[i]["OPERATOR"] == null ? "" : xdoc.DocumentElement["USERS"].ChildNodes[i]["OPERATOR"].InnerText,
+                                description = xdoc.DocumentElement["USERS"].ChildNodes[i]["DESCRIPTION"] == null ? "" : xdoc.DocumentElement["USERS"].ChildNodes[i]["DESCRIPTION"].InnerText,
+                                partipiantId = xdoc.DocumentElement["USERS"].ChildNodes[i]["PARTIPIANTID"] == null ? "" : xdoc.DocumentElement["USERS"].ChildNodes[i]["PARTIPIANTID"].InnerText
+                            });
+                        }
+                        catch (Exception ex)
+                        {
+                            "Пользователь {0} из настроек не загружен: {1}".Log(i + 1, ex.Message);
+                        }
                     }
             }
             catch
             {
+            }
+        }
+
+        /// <summary>
+        /// Разбор значения настройки: при неверном значении поле сохраняет прежнее, ошибка пишется в лог
+        /// </summary>
+        private static T ParseSetting<T>(XmlNode node, T current, Func<string, T> parse)
+        {
+            try
+            {
+                return parse(node.InnerText);
+            }
+            catch (Exception ex) when (ex is FormatException || ex is OverflowException)
+            {
+                "Неверное значение настройки {0}: {1}".Log(node.Name, node.InnerText);
+                return current;
             }
         }
 

@@ -181,7 +181,7 @@ namespace ed2service
                             {
                                 Directory.CreateDirectory(Config.Instance.m_sBackUpFolder + path);
                             }
-                            if (File.Exists(Config.Instance.m_sBackUpFolder + path + fi.Name))
+                            if (!File.Exists(Config.Instance.m_sBackUpFolder + path + fi.Name))
                             {
                                 File.Copy(((edUser)Config.Instance.m_alUsers[currentUser]).outputPath + fi.Name, Config.Instance.m_sBackUpFolder + path + fi.Name);
                             }
@@ -207,6 +207,7 @@ namespace ed2service
 
         private bool SendFile(string fileName)
         {
+            senderError = "";
             HttpWebRequest req;
             try
             {
@@ -238,6 +239,7 @@ namespace ed2service
             catch (Exception ex)
             {
                 // Unknown occured
+                senderError = ex.Message;
                 "Во время отправки сообщения {0} произошла ошибка: {1}".Log(fileName, ex.Message);
                 return false;
             }
@@ -580,6 +582,7 @@ namespace ed2service
                 catch (Exception ex)
                 {
                     "Во время обработки сообщений произошла ошибка: ".Log(ex.Message);
+                    response.Close();
                     return false;
                 }
                 loadCnt++;
@@ -715,8 +718,9 @@ namespace ed2service
 
                 try
                 {
-                    // Удаляем исходный файл
-                    File.Delete(((edUser)Config.Instance.m_alUsers[currentUser]).outputPath + fi.Name);
+                    // Удаляем исходный файл; нераспакованный архив без резервной копии остаётся в каталоге
+                    if (res || Config.Instance.m_bBackUpMessages)
+                        File.Delete(((edUser)Config.Instance.m_alUsers[currentUser]).outputPath + fi.Name);
                 }
                 catch
                 {
