@@ -157,6 +157,30 @@ namespace ed2tests
             Assert.That(File.ReadAllText("data/user2/IN/note.txt", Encoding.GetEncoding(1251)), Is.EqualTo("Объявление"));
             Assert.That(Directory.GetFiles("data/user2/IN", "*.xml").Length, Is.EqualTo(1));
             Assert.That(Directory.GetFiles(Path.Combine(store, "user2")), Is.Empty);
+            Assert.That(File.ReadAllText(Path.Combine(work, "agent.log")), Does.Not.Contain("Ошибка при формировании запроса"));
+        }
+
+        [Test]
+        public void AgentSettingsLoadPastBadValuesAndWithoutDeclaration()
+        {
+            var cfg = AgentConfig.Instance;
+            string text = File.ReadAllText(Path.Combine(Bin, "settings.xml"));
+            text = text.Substring(text.IndexOf("<SETTINGS>")).Replace("<TIMEOUT>10000", "<TIMEOUT>ten").Replace("<NAME>user1</NAME>", "");
+            File.WriteAllText(Path.Combine(work, "agent_settings.xml"), text);
+            cfg.settingFileName = Path.Combine(work, "agent_settings.xml");
+            cfg.useZip = false;
+            try
+            {
+                cfg.LoadSettings();
+                Assert.That(cfg.timeOut, Is.EqualTo(10000));
+                Assert.That(cfg.useZip, Is.True);
+                Assert.That(cfg.userList.Select(u => u.userName), Is.EqualTo(new[] { "user2", "user3" }));
+            }
+            finally
+            {
+                cfg.settingFileName = Path.Combine(Bin, "settings.xml");
+                cfg.LoadSettings();
+            }
         }
 
         [Test]

@@ -262,7 +262,7 @@ namespace ed2service
         /// <summary>
         /// Разбор значения настройки: при неверном значении поле сохраняет прежнее, ошибка пишется в лог
         /// </summary>
-        private static T ParseSetting<T>(XmlNode node, T current, Func<string, T> parse)
+        internal static T ParseSetting<T>(XmlNode node, T current, Func<string, T> parse)
         {
             try
             {

@@ -127,65 +127,68 @@ namespace ed2service
             catch
             {
             }
-            // Item(1) assumes the root element is the second top-level node, after an XML
-            // declaration. A file without a declaration has its root at index 0, so every setting
-            // here is skipped.
+            // The root element is read whether or not the file starts with an XML declaration.
             if (docSettings.ChildNodes.Count > 0)
             {
-                // Any Parse failure aborts all the remaining settings, including the users. The
-                // fields already assigned keep their new values.
+                // A value that fails to parse is logged and keeps the field's value; a user that
+                // cannot be read is logged and skipped. The later settings and users still load.
                 try
                 {
                     // A missing RECEIVEPERIOD gives 20, not the field initializer 60. A file that
                     // loads but lacks this element changes the period.
-                    if (docSettings.ChildNodes.Item(1)["RECEIVEPERIOD"] != null) m_iReceivePeriod = Int32.Parse(docSettings.ChildNodes.Item(1)["RECEIVEPERIOD"].InnerText); 
+                    if (docSettings.DocumentElement["RECEIVEPERIOD"] != null) m_iReceivePeriod = Config.ParseSetting(docSettings.DocumentElement["RECEIVEPERIOD"], m_iReceivePeriod, Int32.Parse); 
                     else m_iReceivePeriod = 20;
 
                     // A missing TIMEOUT gives 1000000, ten times the field initializer 100000.
-                    if (docSettings.ChildNodes.Item(1)["TIMEOUT"] != null) m_iTimeOut = Int32.Parse(docSettings.ChildNodes.Item(1)["TIMEOUT"].InnerText); 
+                    if (docSettings.DocumentElement["TIMEOUT"] != null) m_iTimeOut = Config.ParseSetting(docSettings.DocumentElement["TIMEOUT"], m_iTimeOut, Int32.Parse); 
                     else m_iTimeOut = 1000000;
 
                     // Settings without an else branch keep their current value when the element is
                     // absent, so calling this again does not reset them.
-                    if (docSettings.ChildNodes.Item(1)["USEPROXY"] != null) m_bUseProxy = Boolean.Parse(docSettings.ChildNodes.Item(1)["USEPROXY"].InnerText);
-                    if (docSettings.ChildNodes.Item(1)["PROXYPORT"] != null) m_iProxyPort = Int32.Parse(docSettings.ChildNodes.Item(1)["PROXYPORT"].InnerText);
-                    if (docSettings.ChildNodes.Item(1)["PROXYSERVER"] != null) m_sPROXY_Server = docSettings.ChildNodes.Item(1)["PROXYSERVER"].InnerText;
-                    if (docSettings.ChildNodes.Item(1)["PROXYUSER"] != null) m_sPROXY_User = docSettings.ChildNodes.Item(1)["PROXYUSER"].InnerText;
-                    if (docSettings.ChildNodes.Item(1)["PROXYPASSWORD"] != null) m_sPROXY_Password = docSettings.ChildNodes.Item(1)["PROXYPASSWORD"].InnerText;
-                    if (docSettings.ChildNodes.Item(1)["ISBACKUPMESSAGES"] != null) m_bBackUpMessages = Boolean.Parse(docSettings.ChildNodes.Item(1)["ISBACKUPMESSAGES"].InnerText);
-                    if (docSettings.ChildNodes.Item(1)["BACKUPFOLDER"] != null) m_sBackUpFolder = docSettings.ChildNodes.Item(1)["BACKUPFOLDER"].InnerText;
-                    if (docSettings.ChildNodes.Item(1)["SHOWPOPUP"] != null) m_bShowPopup = Boolean.Parse(docSettings.ChildNodes.Item(1)["SHOWPOPUP"].InnerText);
-                    if (docSettings.ChildNodes.Item(1)["USELOG"] != null) m_bUseLog = Boolean.Parse(docSettings.ChildNodes.Item(1)["USELOG"].InnerText);
-                    if (docSettings.ChildNodes.Item(1)["USENTLM"] != null) m_bUseNTLM = Boolean.Parse(docSettings.ChildNodes.Item(1)["USENTLM"].InnerText);
-                    if (docSettings.ChildNodes.Item(1)["SHOWEDMSG"] != null) m_bShowEdMSG = Boolean.Parse(docSettings.ChildNodes.Item(1)["SHOWEDMSG"].InnerText);
-                    if (docSettings.ChildNodes.Item(1)["USEMAILSERVER"] != null) m_bUseMailServer = Boolean.Parse(docSettings.ChildNodes.Item(1)["USEMAILSERVER"].InnerText);
-                    if (docSettings.ChildNodes.Item(1)["SMTPPORT"] != null) m_iSMTPPort = Int32.Parse(docSettings.ChildNodes.Item(1)["SMTPPORT"].InnerText);
-                    if (docSettings.ChildNodes.Item(1)["POPPORT"] != null) m_iPOPPort = Int32.Parse(docSettings.ChildNodes.Item(1)["POPPORT"].InnerText);
-                    if (docSettings.ChildNodes.Item(1)["USEMAILLOG"] != null) m_bUseMAILLog = Boolean.Parse(docSettings.ChildNodes.Item(1)["USEMAILLOG"].InnerText);
+                    if (docSettings.DocumentElement["USEPROXY"] != null) m_bUseProxy = Config.ParseSetting(docSettings.DocumentElement["USEPROXY"], m_bUseProxy, Boolean.Parse);
+                    if (docSettings.DocumentElement["PROXYPORT"] != null) m_iProxyPort = Config.ParseSetting(docSettings.DocumentElement["PROXYPORT"], m_iProxyPort, Int32.Parse);
+                    if (docSettings.DocumentElement["PROXYSERVER"] != null) m_sPROXY_Server = docSettings.DocumentElement["PROXYSERVER"].InnerText;
+                    if (docSettings.DocumentElement["PROXYUSER"] != null) m_sPROXY_User = docSettings.DocumentElement["PROXYUSER"].InnerText;
+                    if (docSettings.DocumentElement["PROXYPASSWORD"] != null) m_sPROXY_Password = docSettings.DocumentElement["PROXYPASSWORD"].InnerText;
+                    if (docSettings.DocumentElement["ISBACKUPMESSAGES"] != null) m_bBackUpMessages = Config.ParseSetting(docSettings.DocumentElement["ISBACKUPMESSAGES"], m_bBackUpMessages, Boolean.Parse);
+                    if (docSettings.DocumentElement["BACKUPFOLDER"] != null) m_sBackUpFolder = docSettings.DocumentElement["BACKUPFOLDER"].InnerText;
+                    if (docSettings.DocumentElement["SHOWPOPUP"] != null) m_bShowPopup = Config.ParseSetting(docSettings.DocumentElement["SHOWPOPUP"], m_bShowPopup, Boolean.Parse);
+                    if (docSettings.DocumentElement["USELOG"] != null) m_bUseLog = Config.ParseSetting(docSettings.DocumentElement["USELOG"], m_bUseLog, Boolean.Parse);
+                    if (docSettings.DocumentElement["USENTLM"] != null) m_bUseNTLM = Config.ParseSetting(docSettings.DocumentElement["USENTLM"], m_bUseNTLM, Boolean.Parse);
+                    if (docSettings.DocumentElement["SHOWEDMSG"] != null) m_bShowEdMSG = Config.ParseSetting(docSettings.DocumentElement["SHOWEDMSG"], m_bShowEdMSG, Boolean.Parse);
+                    if (docSettings.DocumentElement["USEMAILSERVER"] != null) m_bUseMailServer = Config.ParseSetting(docSettings.DocumentElement["USEMAILSERVER"], m_bUseMailServer, Boolean.Parse);
+                    if (docSettings.DocumentElement["SMTPPORT"] != null) m_iSMTPPort = Config.ParseSetting(docSettings.DocumentElement["SMTPPORT"], m_iSMTPPort, Int32.Parse);
+                    if (docSettings.DocumentElement["POPPORT"] != null) m_iPOPPort = Config.ParseSetting(docSettings.DocumentElement["POPPORT"], m_iPOPPort, Int32.Parse);
+                    if (docSettings.DocumentElement["USEMAILLOG"] != null) m_bUseMAILLog = Config.ParseSetting(docSettings.DocumentElement["USEMAILLOG"], m_bUseMAILLog, Boolean.Parse);
 
-                    // Users are cleared before they are read, so a parse error in any earlier
-                    // setting leaves the previous user list untouched. An error partway through
-                    // USERS leaves only the users read so far.
+                    // Users are cleared before they are read.
                     m_alUsers.Clear();
-                    if (docSettings.ChildNodes.Item(1)["USERS"] != null)
+                    if (docSettings.DocumentElement["USERS"] != null)
                     {
-                        for (int i = 0; i < docSettings.ChildNodes.Item(1)["USERS"].ChildNodes.Count; i++)
+                        for (int i = 0; i < docSettings.DocumentElement["USERS"].ChildNodes.Count; i++)
                         {
                             // NAME, PASSW, NOTACTIVE, INPATH and OUTPATH are required. If one is
-                            // absent, InnerText on null throws and ends loading at this user.
+                            // absent, InnerText on null throws and this user is logged and skipped.
                             // OPERATOR, DESCRIPTION and PARTIPIANTID default to "".
-                            m_alUsers.Add(
-                                new edUser(
-                                    docSettings.ChildNodes.Item(1)["USERS"].ChildNodes[i]["NAME"].InnerText,
-                                    docSettings.ChildNodes.Item(1)["USERS"].ChildNodes[i]["PASSW"].InnerText,
-                                    Boolean.Parse(docSettings.ChildNodes.Item(1)["USERS"].ChildNodes[i]["NOTACTIVE"].InnerText),
-                                    docSettings.ChildNodes.Item(1)["USERS"].ChildNodes[i]["INPATH"].InnerText,
-                                    docSettings.ChildNodes.Item(1)["USERS"].ChildNodes[i]["OUTPATH"].InnerText,
-                                    ((docSettings.ChildNodes.Item(1)["USERS"].ChildNodes[i]["OPERATOR"] == null) ? "" : docSettings.ChildNodes.Item(1)["USERS"].ChildNodes[i]["OPERATOR"].InnerText),
-                                    ((docSettings.ChildNodes.Item(1)["USERS"].ChildNodes[i]["DESCRIPTION"] == null) ? "" : docSettings.ChildNodes.Item(1)["USERS"].ChildNodes[i]["DESCRIPTION"].InnerText),
-                                    ((docSettings.ChildNodes.Item(1)["USERS"].ChildNodes[i]["PARTIPIANTID"] == null) ? "" : docSettings.ChildNodes.Item(1)["USERS"].ChildNodes[i]["PARTIPIANTID"].InnerText)
-                                    )
-                                );
+                            try
+                            {
+                                m_alUsers.Add(
+                                    new edUser(
+                                        docSettings.DocumentElement["USERS"].ChildNodes[i]["NAME"].InnerText,
+                                        docSettings.DocumentElement["USERS"].ChildNodes[i]["PASSW"].InnerText,
+                                        Config.ParseSetting(docSettings.DocumentElement["USERS"].ChildNodes[i]["NOTACTIVE"], false, Boolean.Parse),
+                                        docSettings.DocumentElement["USERS"].ChildNodes[i]["INPATH"].InnerText,
+                                        docSettings.DocumentElement["USERS"].ChildNodes[i]["OUTPATH"].InnerText,
+                                        ((docSettings.DocumentElement["USERS"].ChildNodes[i]["OPERATOR"] == null) ? "" : docSettings.DocumentElement["USERS"].ChildNodes[i]["OPERATOR"].InnerText),
+                                        ((docSettings.DocumentElement["USERS"].ChildNodes[i]["DESCRIPTION"] == null) ? "" : docSettings.DocumentElement["USERS"].ChildNodes[i]["DESCRIPTION"].InnerText),
+                                        ((docSettings.DocumentElement["USERS"].ChildNodes[i]["PARTIPIANTID"] == null) ? "" : docSettings.DocumentElement["USERS"].ChildNodes[i]["PARTIPIANTID"].InnerText)
+                                        )
+                                    );
+                            }
+                            catch (Exception ex)
+                            {
+                                "Пользователь {0} из настроек не загружен: {1}".Log(i + 1, ex.Message);
+                            }
                         }
                     }
 

@@ -181,113 +181,132 @@ namespace ed2sender
       catch{}
       
       // A missing or malformed file is ignored by the empty catch above and leaves the document
-      // empty, so every field keeps its initializer value. Item(1) assumes the declaration comes
-      // first and the root element second, which is the layout SaveSettings writes.
+      // empty, so every field keeps its initializer value. The root element is read whether or
+      // not the file starts with an XML declaration.
       if(xdoc.ChildNodes.Count>0)
       {
-        // Every setting is parsed inside one try. The first bad int or bool stops the rest from
-        // loading, and the catch hides the failure, so later fields keep their previous values.
+        // A bad int or bool keeps that field's previous value and a user that cannot be read is
+        // skipped; the later settings and users still load.
         try
         {
           //получаем период
-          if(xdoc.ChildNodes.Item(1)["RECEIVEPERIOD"]!=null)
-            receivePeriod = int.Parse(xdoc.ChildNodes.Item(1)["RECEIVEPERIOD"].InnerText);
+          if(xdoc.DocumentElement["RECEIVEPERIOD"]!=null)
+            receivePeriod = ParseSetting(xdoc.DocumentElement["RECEIVEPERIOD"], receivePeriod, int.Parse);
           else
             receivePeriod = 20;
           
           //получаем таймаут
-          if(xdoc.ChildNodes.Item(1)["TIMEOUT"]!=null)
-            timeOut = int.Parse(xdoc.ChildNodes.Item(1)["TIMEOUT"].InnerText);
+          if(xdoc.DocumentElement["TIMEOUT"]!=null)
+            timeOut = ParseSetting(xdoc.DocumentElement["TIMEOUT"], timeOut, int.Parse);
           else
             timeOut = 1000000;
           
           //получаем ключик использования прокси
-          if(xdoc.ChildNodes.Item(1)["USEPROXY"]!=null)
-            useProxy = bool.Parse(xdoc.ChildNodes.Item(1)["USEPROXY"].InnerText);
+          if(xdoc.DocumentElement["USEPROXY"]!=null)
+            useProxy = ParseSetting(xdoc.DocumentElement["USEPROXY"], useProxy, bool.Parse);
           
-          if(xdoc.ChildNodes.Item(1)["PROXYPORT"]!=null)
-            proxyPort = int.Parse(xdoc.ChildNodes.Item(1)["PROXYPORT"].InnerText);
+          if(xdoc.DocumentElement["PROXYPORT"]!=null)
+            proxyPort = ParseSetting(xdoc.DocumentElement["PROXYPORT"], proxyPort, int.Parse);
           
           //получаем прокси сервер
-          if(xdoc.ChildNodes.Item(1)["PROXYSERVER"]!=null)
-            m_sPROXY_Server = xdoc.ChildNodes.Item(1)["PROXYSERVER"].InnerText;
+          if(xdoc.DocumentElement["PROXYSERVER"]!=null)
+            m_sPROXY_Server = xdoc.DocumentElement["PROXYSERVER"].InnerText;
           
           //получаем пользователя прокси сервера
-          if(xdoc.ChildNodes.Item(1)["PROXYUSER"]!=null)
-            m_sPROXY_User = xdoc.ChildNodes.Item(1)["PROXYUSER"].InnerText;
+          if(xdoc.DocumentElement["PROXYUSER"]!=null)
+            m_sPROXY_User = xdoc.DocumentElement["PROXYUSER"].InnerText;
           
           //получаем пароль прокси
-          if(xdoc.ChildNodes.Item(1)["PROXYPASSWORD"]!=null)
-            m_sPROXY_Password = xdoc.ChildNodes.Item(1)["PROXYPASSWORD"].InnerText;
+          if(xdoc.DocumentElement["PROXYPASSWORD"]!=null)
+            m_sPROXY_Password = xdoc.DocumentElement["PROXYPASSWORD"].InnerText;
           
           //получаем showBackupMsgs
-          if(xdoc.ChildNodes.Item(1)["ISBACKUPMESSAGES"]!=null)
-            m_bBackUpMessages = bool.Parse(xdoc.ChildNodes.Item(1)["ISBACKUPMESSAGES"].InnerText);
+          if(xdoc.DocumentElement["ISBACKUPMESSAGES"]!=null)
+            m_bBackUpMessages = ParseSetting(xdoc.DocumentElement["ISBACKUPMESSAGES"], m_bBackUpMessages, bool.Parse);
           
           //получаем backUpFolder
-          if(xdoc.ChildNodes.Item(1)["BACKUPFOLDER"]!=null)
-            m_sBackUpFolder = xdoc.ChildNodes.Item(1)["BACKUPFOLDER"].InnerText;
+          if(xdoc.DocumentElement["BACKUPFOLDER"]!=null)
+            m_sBackUpFolder = xdoc.DocumentElement["BACKUPFOLDER"].InnerText;
           
           //получаем showPopup
-          if(xdoc.ChildNodes.Item(1)["SHOWPOPUP"]!=null)
-            showPopup = bool.Parse(xdoc.ChildNodes.Item(1)["SHOWPOPUP"].InnerText);
+          if(xdoc.DocumentElement["SHOWPOPUP"]!=null)
+            showPopup = ParseSetting(xdoc.DocumentElement["SHOWPOPUP"], showPopup, bool.Parse);
           
           //получаем useLog
-          if(xdoc.ChildNodes.Item(1)["USELOG"]!=null)
-            useLog = bool.Parse(xdoc.ChildNodes.Item(1)["USELOG"].InnerText);
+          if(xdoc.DocumentElement["USELOG"]!=null)
+            useLog = ParseSetting(xdoc.DocumentElement["USELOG"], useLog, bool.Parse);
           
           //получаем useNTLM
-          if(xdoc.ChildNodes.Item(1)["USENTLM"]!=null)
-            useNTLM = bool.Parse(xdoc.ChildNodes.Item(1)["USENTLM"].InnerText);
+          if(xdoc.DocumentElement["USENTLM"]!=null)
+            useNTLM = ParseSetting(xdoc.DocumentElement["USENTLM"], useNTLM, bool.Parse);
           
           //получаем inFolder
-          if(xdoc.ChildNodes.Item(1)["INFOLDER"]!=null)
-            m_InFolder = xdoc.ChildNodes.Item(1)["INFOLDER"].InnerText;
+          if(xdoc.DocumentElement["INFOLDER"]!=null)
+            m_InFolder = xdoc.DocumentElement["INFOLDER"].InnerText;
           
           //получаем outFolder
-          if(xdoc.ChildNodes.Item(1)["OUTFOLDER"] != null)
-            m_OutFolder = xdoc.ChildNodes.Item(1)["OUTFOLDER"].InnerText;
+          if(xdoc.DocumentElement["OUTFOLDER"] != null)
+            m_OutFolder = xdoc.DocumentElement["OUTFOLDER"].InnerText;
           
           // получаем useZip
-          if(xdoc.ChildNodes.Item(1)["USEZIP"] != null)
-            useZip = bool.Parse(xdoc.ChildNodes.Item(1)["USEZIP"].InnerText);
+          if(xdoc.DocumentElement["USEZIP"] != null)
+            useZip = ParseSetting(xdoc.DocumentElement["USEZIP"], useZip, bool.Parse);
           
-          if(xdoc.ChildNodes.Item(1)["SHOWEDMSG"]!=null)
-            showEdMessage = bool.Parse(xdoc.ChildNodes.Item(1)["SHOWEDMSG"].InnerText);
+          if(xdoc.DocumentElement["SHOWEDMSG"]!=null)
+            showEdMessage = ParseSetting(xdoc.DocumentElement["SHOWEDMSG"], showEdMessage, bool.Parse);
           
-          if(xdoc.ChildNodes.Item(1)["USEMAILSERVER"]!=null)
-            mailServer = bool.Parse(xdoc.ChildNodes.Item(1)["USEMAILSERVER"].InnerText);
+          if(xdoc.DocumentElement["USEMAILSERVER"]!=null)
+            mailServer = ParseSetting(xdoc.DocumentElement["USEMAILSERVER"], mailServer, bool.Parse);
           
-          if(xdoc.ChildNodes.Item(1)["SMTPPORT"]!=null)
-            smtpPort = int.Parse(xdoc.ChildNodes.Item(1)["SMTPPORT"].InnerText);
+          if(xdoc.DocumentElement["SMTPPORT"]!=null)
+            smtpPort = ParseSetting(xdoc.DocumentElement["SMTPPORT"], smtpPort, int.Parse);
           
-          if(xdoc.ChildNodes.Item(1)["POPPORT"]!=null)
-            popPort = int.Parse(xdoc.ChildNodes.Item(1)["POPPORT"].InnerText);
+          if(xdoc.DocumentElement["POPPORT"]!=null)
+            popPort = ParseSetting(xdoc.DocumentElement["POPPORT"], popPort, int.Parse);
           
-          if(xdoc.ChildNodes.Item(1)["USEMAILLOG"]!=null)
-            useMailLog = bool.Parse(xdoc.ChildNodes.Item(1)["USEMAILLOG"].InnerText);
+          if(xdoc.DocumentElement["USEMAILLOG"]!=null)
+            useMailLog = ParseSetting(xdoc.DocumentElement["USEMAILLOG"], useMailLog, bool.Parse);
           
           //получаем список пользователей
           userList.Clear();
-          if(xdoc.ChildNodes.Item(1)["USERS"]!=null)
+          if(xdoc.DocumentElement["USERS"]!=null)
           {
-            for(int i=0;i<xdoc.ChildNodes.Item(1)["USERS"].ChildNodes.Count;i++)
+            for(int i=0;i<xdoc.DocumentElement["USERS"].ChildNodes.Count;i++)
             {
-              userList.Add(new edUser
+              // NAME, PASSW, NOTACTIVE, INPATH and OUTPATH are required; a user without one is skipped.
+              try
               {
-                userName = xdoc.ChildNodes.Item(1)["USERS"].ChildNodes[i]["NAME"].InnerText.Trim(),
-                userPassword = xdoc.ChildNodes.Item(1)["USERS"].ChildNodes[i]["PASSW"].InnerText.Trim(),
-                isActiveUser = bool.Parse(xdoc.ChildNodes.Item(1)["USERS"].ChildNodes[i]["NOTACTIVE"].InnerText),
-                inputFolder = xdoc.ChildNodes.Item(1)["USERS"].ChildNodes[i]["INPATH"].InnerText,
-                outputPath = xdoc.ChildNodes.Item(1)["USERS"].ChildNodes[i]["OUTPATH"].InnerText,
-                edOperatorName = (xdoc.ChildNodes.Item(1)["USERS"].ChildNodes[i]["OPERATOR"] == null)?"":xdoc.ChildNodes.Item(1)["USERS"].ChildNodes[i]["OPERATOR"].InnerText,
-                description = (xdoc.ChildNodes.Item(1)["USERS"].ChildNodes[i]["DESCRIPTION"] == null)?"":xdoc.ChildNodes.Item(1)["USERS"].ChildNodes[i]["DESCRIPTION"].InnerText,
-                partipiantId = (xdoc.ChildNodes.Item(1)["USERS"].ChildNodes[i]["PARTIPIANTID"] == null)?"":xdoc.ChildNodes.Item(1)["USERS"].ChildNodes[i]["PARTIPIANTID"].InnerText.Trim()
-              });
+                userList.Add(new edUser
+                {
+                  userName = xdoc.DocumentElement["USERS"].ChildNodes[i]["NAME"].InnerText.Trim(),
+                  userPassword = xdoc.DocumentElement["USERS"].ChildNodes[i]["PASSW"].InnerText.Trim(),
+                  isActiveUser = ParseSetting(xdoc.DocumentElement["USERS"].ChildNodes[i]["NOTACTIVE"], false, bool.Parse),
+                  inputFolder = xdoc.DocumentElement["USERS"].ChildNodes[i]["INPATH"].InnerText,
+                  outputPath = xdoc.DocumentElement["USERS"].ChildNodes[i]["OUTPATH"].InnerText,
+                  edOperatorName = (xdoc.DocumentElement["USERS"].ChildNodes[i]["OPERATOR"] == null)?"":xdoc.DocumentElement["USERS"].ChildNodes[i]["OPERATOR"].InnerText,
+                  description = (xdoc.DocumentElement["USERS"].ChildNodes[i]["DESCRIPTION"] == null)?"":xdoc.DocumentElement["USERS"].ChildNodes[i]["DESCRIPTION"].InnerText,
+                  partipiantId = (xdoc.DocumentElement["USERS"].ChildNodes[i]["PARTIPIANTID"] == null)?"":xdoc.DocumentElement["USERS"].ChildNodes[i]["PARTIPIANTID"].InnerText.Trim()
+                });
+              }
+              catch(NullReferenceException) { }
             }
           }
         }
         catch{ }
+      }
+    }
+    /// <summary>
+    /// Значение настройки, которое не разбирается, оставляет полю прежнее значение
+    /// </summary>
+    internal static T ParseSetting<T>(XmlNode node, T current, Func<string, T> parse)
+    {
+      try
+      {
+        return parse(node.InnerText);
+      }
+      catch(Exception ex) when (ex is FormatException || ex is OverflowException)
+      {
+        return current;
       }
     }
     /// <summary>
