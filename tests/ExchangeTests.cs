@@ -40,12 +40,15 @@ namespace ed2tests
         public void Folders()
         {
             foreach (string user in new[] { "user1", "user2", "user3" })
+            {
+                if (Directory.Exists(Path.Combine(store, user))) Directory.Delete(Path.Combine(store, user), true);
                 foreach (string dir in new[] { "IN", "OUT" })
                 {
                     string path = Path.Combine(work, "data", user, dir);
                     if (Directory.Exists(path)) Directory.Delete(path, true);
                     Directory.CreateDirectory(path);
                 }
+            }
         }
 
         static void Out(string user, string name, string body)
@@ -149,8 +152,10 @@ namespace ed2tests
             Directory.CreateDirectory(Path.Combine(store, "user2"));
             File.WriteAllText(Path.Combine(store, "user2", "note.txt"), "Объявление", new UTF8Encoding(false));
             Out("user1", "x1.XML", "agent");
+            File.WriteAllText("data/user1/OUT/bad.ZIP", "not an archive");
             exchange.currentUser = 0;
             exchange.ReadOutAndSend();
+            Assert.That(Directory.GetFiles("data/user1/OUT").Select(Path.GetFileName), Is.EqualTo(new[] { "bad.ZIP" }));
             exchange.currentUser = 1;
             Assert.That(exchange.CheckList(), Is.True);
             exchange.GetDocsAndWriteIn();

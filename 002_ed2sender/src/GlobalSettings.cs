@@ -82,69 +82,72 @@ namespace ed2sender
 			{
                 try
                 {
-                    // Item(1) is the SETTINGS root because Item(0) is the XML declaration that
-                    // SaveSettings writes first. A file without that declaration makes Item(1)
-                    // null, so the first access throws and the catch below leaves everything
-                    // unread.
-                    if (doc.ChildNodes.Item(1)["RECEIVEPERIOD"] != null)
-                        m_iReceivePeriod = Int32.Parse(doc.ChildNodes.Item(1)["RECEIVEPERIOD"].InnerText);
+                    // The SETTINGS root is read whether or not the file starts with the XML
+                    // declaration that SaveSettings writes first. A value that does not parse keeps
+                    // the field's value.
+                    if (doc.DocumentElement["RECEIVEPERIOD"] != null)
+                        m_iReceivePeriod = Config.ParseSetting(doc.DocumentElement["RECEIVEPERIOD"], m_iReceivePeriod, Int32.Parse);
                     else
                         m_iReceivePeriod = 20;
 
-                    if (doc.ChildNodes.Item(1)["TIMEOUT"] != null)
-                        m_iTimeOut = Int32.Parse(doc.ChildNodes.Item(1)["TIMEOUT"].InnerText);
+                    if (doc.DocumentElement["TIMEOUT"] != null)
+                        m_iTimeOut = Config.ParseSetting(doc.DocumentElement["TIMEOUT"], m_iTimeOut, Int32.Parse);
                     else
                         m_iTimeOut = 1000000;
 
-                    if (doc.ChildNodes.Item(1)["USEPROXY"] != null)
-                        m_bUseProxy = bool.Parse(doc.ChildNodes.Item(1)["USEPROXY"].InnerText);
-                    if (doc.ChildNodes.Item(1)["PROXYPORT"] != null)
-                        m_iProxyPort = int.Parse(doc.ChildNodes.Item(1)["PROXYPORT"].InnerText);
-                    if (doc.ChildNodes.Item(1)["PROXYSERVER"] != null)
-                        m_sPROXY_Server = doc.ChildNodes.Item(1)["PROXYSERVER"].InnerText;
-                    if (doc.ChildNodes.Item(1)["PROXYUSER"] != null)
-                        m_sPROXY_User = doc.ChildNodes.Item(1)["PROXYUSER"].InnerText;
-                    if (doc.ChildNodes.Item(1)["PROXYPASSWORD"] != null)
-                        m_sPROXY_Password = doc.ChildNodes.Item(1)["PROXYPASSWORD"].InnerText;
-                    if (doc.ChildNodes.Item(1)["ISBACKUPMESSAGES"] != null)
-                        m_bBackUpMessages = bool.Parse(doc.ChildNodes.Item(1)["ISBACKUPMESSAGES"].InnerText);
-                    if (doc.ChildNodes.Item(1)["BACKUPFOLDER"] != null)
-                        m_sBackUpFolder = doc.ChildNodes.Item(1)["BACKUPFOLDER"].InnerText;
-                    if (doc.ChildNodes.Item(1)["SHOWPOPUP"] != null)
-                        m_bShowPopup = bool.Parse(doc.ChildNodes.Item(1)["SHOWPOPUP"].InnerText);
-                    if (doc.ChildNodes.Item(1)["USELOG"] != null)
-                        m_bUseLog = bool.Parse(doc.ChildNodes.Item(1)["USELOG"].InnerText);
-                    if (doc.ChildNodes.Item(1)["USENTLM"] != null)
-                        m_bUseNTLM = bool.Parse(doc.ChildNodes.Item(1)["USENTLM"].InnerText);
-                    if (doc.ChildNodes.Item(1)["SHOWEDMSG"] != null)
-                        m_bShowEdMSG = bool.Parse(doc.ChildNodes.Item(1)["SHOWEDMSG"].InnerText);
-                    if (doc.ChildNodes.Item(1)["USEMAILSERVER"] != null)
-                        m_bUseMailServer = bool.Parse(doc.ChildNodes.Item(1)["USEMAILSERVER"].InnerText);
-                    if (doc.ChildNodes.Item(1)["SMTPPORT"] != null)
-                        m_iSMTPPort = int.Parse(doc.ChildNodes.Item(1)["SMTPPORT"].InnerText);
-                    if (doc.ChildNodes.Item(1)["POPPORT"] != null)
-                        m_iPOPPort = int.Parse(doc.ChildNodes.Item(1)["POPPORT"].InnerText);
-                    if (doc.ChildNodes.Item(1)["USEMAILLOG"] != null)
-                        m_bUseMAILLog = bool.Parse(doc.ChildNodes.Item(1)["USEMAILLOG"].InnerText);
-                    // The list is cleared before the users are parsed. If one user node fails, the
-                    // list keeps only the users read before it and no error is shown.
+                    if (doc.DocumentElement["USEPROXY"] != null)
+                        m_bUseProxy = Config.ParseSetting(doc.DocumentElement["USEPROXY"], m_bUseProxy, bool.Parse);
+                    if (doc.DocumentElement["PROXYPORT"] != null)
+                        m_iProxyPort = Config.ParseSetting(doc.DocumentElement["PROXYPORT"], m_iProxyPort, int.Parse);
+                    if (doc.DocumentElement["PROXYSERVER"] != null)
+                        m_sPROXY_Server = doc.DocumentElement["PROXYSERVER"].InnerText;
+                    if (doc.DocumentElement["PROXYUSER"] != null)
+                        m_sPROXY_User = doc.DocumentElement["PROXYUSER"].InnerText;
+                    if (doc.DocumentElement["PROXYPASSWORD"] != null)
+                        m_sPROXY_Password = doc.DocumentElement["PROXYPASSWORD"].InnerText;
+                    if (doc.DocumentElement["ISBACKUPMESSAGES"] != null)
+                        m_bBackUpMessages = Config.ParseSetting(doc.DocumentElement["ISBACKUPMESSAGES"], m_bBackUpMessages, bool.Parse);
+                    if (doc.DocumentElement["BACKUPFOLDER"] != null)
+                        m_sBackUpFolder = doc.DocumentElement["BACKUPFOLDER"].InnerText;
+                    if (doc.DocumentElement["SHOWPOPUP"] != null)
+                        m_bShowPopup = Config.ParseSetting(doc.DocumentElement["SHOWPOPUP"], m_bShowPopup, bool.Parse);
+                    if (doc.DocumentElement["USELOG"] != null)
+                        m_bUseLog = Config.ParseSetting(doc.DocumentElement["USELOG"], m_bUseLog, bool.Parse);
+                    if (doc.DocumentElement["USENTLM"] != null)
+                        m_bUseNTLM = Config.ParseSetting(doc.DocumentElement["USENTLM"], m_bUseNTLM, bool.Parse);
+                    if (doc.DocumentElement["SHOWEDMSG"] != null)
+                        m_bShowEdMSG = Config.ParseSetting(doc.DocumentElement["SHOWEDMSG"], m_bShowEdMSG, bool.Parse);
+                    if (doc.DocumentElement["USEMAILSERVER"] != null)
+                        m_bUseMailServer = Config.ParseSetting(doc.DocumentElement["USEMAILSERVER"], m_bUseMailServer, bool.Parse);
+                    if (doc.DocumentElement["SMTPPORT"] != null)
+                        m_iSMTPPort = Config.ParseSetting(doc.DocumentElement["SMTPPORT"], m_iSMTPPort, int.Parse);
+                    if (doc.DocumentElement["POPPORT"] != null)
+                        m_iPOPPort = Config.ParseSetting(doc.DocumentElement["POPPORT"], m_iPOPPort, int.Parse);
+                    if (doc.DocumentElement["USEMAILLOG"] != null)
+                        m_bUseMAILLog = Config.ParseSetting(doc.DocumentElement["USEMAILLOG"], m_bUseMAILLog, bool.Parse);
+                    // The list is cleared before the users are parsed. A user node that fails is
+                    // skipped and the users after it are still read.
                     m_alUsers.Clear();
-                    if (doc.ChildNodes.Item(1)["USERS"] != null)
+                    if (doc.DocumentElement["USERS"] != null)
                     {
-                        for (int i = 0; i < doc.ChildNodes.Item(1)["USERS"].ChildNodes.Count; i++)
+                        for (int i = 0; i < doc.DocumentElement["USERS"].ChildNodes.Count; i++)
                         {
                             // NAME, PASSW, NOTACTIVE, INPATH, OUTPATH must exist in every child of
-                            // USERS, or the load stops with an exception. OPERATOR, DESCRIPTION
+                            // USERS, or that user is skipped. OPERATOR, DESCRIPTION
                             // and PARTIPIANTID may be absent and become "".
-                            m_alUsers.Add(new edUser(
-                            doc.ChildNodes.Item(1)["USERS"].ChildNodes[i]["NAME"].InnerText,
-                            doc.ChildNodes.Item(1)["USERS"].ChildNodes[i]["PASSW"].InnerText,
-                            bool.Parse(doc.ChildNodes.Item(1)["USERS"].ChildNodes[i]["NOTACTIVE"].InnerText),
-                            doc.ChildNodes.Item(1)["USERS"].ChildNodes[i]["INPATH"].InnerText,
-                            doc.ChildNodes.Item(1)["USERS"].ChildNodes[i]["OUTPATH"].InnerText,
-                            doc.ChildNodes.Item(1)["USERS"].ChildNodes[i]["OPERATOR"] == null ? "" : doc.ChildNodes.Item(1)["USERS"].ChildNodes[i]["OPERATOR"].InnerText,
-                            doc.ChildNodes.Item(1)["USERS"].ChildNodes[i]["DESCRIPTION"] == null ? "" : doc.ChildNodes.Item(1)["USERS"].ChildNodes[i]["DESCRIPTION"].InnerText,
-                            doc.ChildNodes.Item(1)["USERS"].ChildNodes[i]["PARTIPIANTID"] == null ? "" : doc.ChildNodes.Item(1)["USERS"].ChildNodes[i]["PARTIPIANTID"].InnerText));
+                            try
+                            {
+                                m_alUsers.Add(new edUser(
+                                doc.DocumentElement["USERS"].ChildNodes[i]["NAME"].InnerText,
+                                doc.DocumentElement["USERS"].ChildNodes[i]["PASSW"].InnerText,
+                                Config.ParseSetting(doc.DocumentElement["USERS"].ChildNodes[i]["NOTACTIVE"], false, bool.Parse),
+                                doc.DocumentElement["USERS"].ChildNodes[i]["INPATH"].InnerText,
+                                doc.DocumentElement["USERS"].ChildNodes[i]["OUTPATH"].InnerText,
+                                doc.DocumentElement["USERS"].ChildNodes[i]["OPERATOR"] == null ? "" : doc.DocumentElement["USERS"].ChildNodes[i]["OPERATOR"].InnerText,
+                                doc.DocumentElement["USERS"].ChildNodes[i]["DESCRIPTION"] == null ? "" : doc.DocumentElement["USERS"].ChildNodes[i]["DESCRIPTION"].InnerText,
+                                doc.DocumentElement["USERS"].ChildNodes[i]["PARTIPIANTID"] == null ? "" : doc.DocumentElement["USERS"].ChildNodes[i]["PARTIPIANTID"].InnerText));
+                            }
+                            catch (NullReferenceException) { }
                         }
                     }
 

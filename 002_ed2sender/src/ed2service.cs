@@ -147,11 +147,12 @@ namespace ed2sender
                             Config.Instance.m_sBackUpFolder + directory + (isUnzip ? "" : "ErrorSending_") + fe.Name);
                 }
 
-                // The archive is deleted whether or not it unpacked, so a broken archive survives
-                // only as its backup copy.
+                // An archive that did not unpack is deleted only when backups are on, so it
+                // survives as its backup copy or stays in the folder.
                 try
                 {
-                    System.IO.File.Delete(Config.Instance.userList[currentUser].outputPath + fe.Name);
+                    if (isUnzip || Config.Instance.m_bBackUpMessages)
+                        System.IO.File.Delete(Config.Instance.userList[currentUser].outputPath + fe.Name);
                 }
                 catch
                 {
@@ -352,6 +353,7 @@ namespace ed2sender
         // Отправка файла
         private bool SendFile(string fileName)
         {
+            sendInfo = "";
             System.Net.HttpWebRequest req;
             try
             {
@@ -366,7 +368,6 @@ namespace ed2sender
             InitHTTP(ref req, "POST", Config.Instance.useZip);
             if (!LoadFileToRequest(fileName, ref req, Config.Instance.useZip)) return false;
 
-            sendInfo = "";
             System.Net.HttpWebResponse resp;
             try
             {
@@ -709,6 +710,7 @@ namespace ed2sender
                 catch (Exception ex)
                 {
                     WriteLog("Во время обработки сообщений произошла ошибка: " + ex.Message);
+                    resp.Close();
                     return false;
                 }
                 loadCnt++;
@@ -938,7 +940,7 @@ namespace ed2sender
                 m_sStreamReader.Close();
 
                 // An empty announcement file is never shown or deleted, so it is read again on
-                // every run.
+                // every run; the next file is looked at instead.
                 if (strRePLAY.Length > 0)
                 {
                     if (this.taskbarNotifier1.InvokeRequired)
@@ -946,10 +948,10 @@ namespace ed2sender
                     else
                         ShowEdMSGNotif("Прочитать сообщение");
                     this.showNotifyWindow = true;
+                    // Only the first non-empty announcement file is shown; the rest wait until
+                    // this one is closed and its file deleted.
+                    break;
                 }
-                // Only the first announcement file is shown; the rest wait until this one is
-                // closed and its file deleted.
-                break;
             }
         }
 
@@ -991,7 +993,7 @@ namespace ed2sender
             else
             {
                 if(accumSendLoadInfo)
-                this.sendLoadInfo = this.sendLoadInfo + DateTime.Now.ToString("hh:mm:ss") + " " + nStr +"\r\n";
+                this.sendLoadInfo = this.sendLoadInfo + DateTime.Now.ToString("HH:mm:ss") + " " + nStr +"\r\n";
                 if (txtErrList != null)
                 {
                     if (this.txtErrList.InvokeRequired)
