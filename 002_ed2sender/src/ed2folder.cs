@@ -83,11 +83,19 @@ namespace ed2sender
 						// Если время больше, чем задано в SMS сервисе - поставляем СМС
 						if(((ed2File)m_alFileList.GetByIndex(i)).n_sTime >= m_sWaitTime)
 						{
-							// Throws if the file is not valid XML or has no MessageType element;
-							// the exception leaves this call, skipping later files and later
-							// folders on this tick.
-							iMSG.Load(m_sPath + "\\" + ((ed2File)m_alFileList.GetByIndex(i)).m_sFileName);
-							sMSG = iMSG.GetElementsByTagName("MessageType")[0].InnerText;
+							// A file that is not valid XML or has no MessageType element is logged
+							// and marked as handled, so later files are still looked at.
+							try
+							{
+								iMSG.Load(m_sPath + "\\" + ((ed2File)m_alFileList.GetByIndex(i)).m_sFileName);
+								sMSG = iMSG.GetElementsByTagName("MessageType")[0].InnerText;
+							}
+							catch(Exception ex)
+							{
+								WriteLog("Не удалось прочитать тип сообщения из файла "+((ed2File)m_alFileList.GetByIndex(i)).m_sFileName+": "+ex.Message);
+								((ed2File)m_alFileList.GetByIndex(i)).m_sSendSMS = true;
+								continue;
+							}
 							// Если тип сообщения для этого пользователя указан в конфигурационном файле - отправляем СМС
 							if(n_alMsgTypeList.Contains(sMSG))
 							{
@@ -102,15 +110,14 @@ namespace ed2sender
 		}
 
 		/// <summary>
-		/// The result does not reflect delivery: a success response also returns false, and only a
-		/// non-success status returns true. Callers here ignore it.
+		/// Returns true only when the gateway answers with a success status. Callers here ignore it.
 		/// </summary>
 		public bool sendSMS(string n_sMobilePhone, string n_sMessage)
 		{
 			// Only an exact 11-character phone string is sent; anything else is just logged.
 			if(n_sMobilePhone.Length==11)
 			{
-				string addr = "http://smspilot.ru/api.php";
+				string addr = "https://smspilot.ru/api.php";
 				// Only the message text is escaped; the number, sender and key go into the query
 				// as they stand.
 				addr = addr + "?send=" + Uri.EscapeDataString(n_sMessage);
@@ -160,7 +167,7 @@ namespace ed2sender
 				{
 					WriteLog("СМС успешно отправлено на номер "+n_sMobilePhone + " СООБЩЕНИЕ: "+n_sMessage);
 					response.Close();
-					return false;
+					return true;
 				}
 				WriteLog("Во время отправки СМС произошла ошибка: "+response.StatusDescription);
 				response.Close();
@@ -170,7 +177,7 @@ namespace ed2sender
 				WriteLog("ОШИБКА отправки сообщения." + n_sMobilePhone + " Номер телефона указан некорректно!  СООБЩЕНИЕ: "+n_sMessage);
 				return false;
 			}
-			return true;
+			return false;
 		}
 
 		/// <summary>

@@ -54,12 +54,11 @@ namespace ed2sender
 			this.m_alMsgTypeList.Clear();
 			if(iDict.ChildNodes.Count>0)
 			{
-				// Item(1) assumes the first child is the XML declaration and the second the root
-				// element. Each entry needs TYPE and TMP children; a duplicate TYPE makes Add
-				// throw.
-				for(int i=0; i<iDict.ChildNodes.Item(1)["MESSAGES"].ChildNodes.Count; i++)
+				// The root element is read whether or not the file starts with an XML declaration.
+				// Each entry needs TYPE and TMP children; a duplicate TYPE makes Add throw.
+				for(int i=0; i<iDict.DocumentElement["MESSAGES"].ChildNodes.Count; i++)
 				{
-					this.m_alMsgTypeList.Add(iDict.ChildNodes.Item(1)["MESSAGES"].ChildNodes[i]["TYPE"].InnerText, iDict.ChildNodes.Item(1)["MESSAGES"].ChildNodes[i]["TMP"].InnerText );
+					this.m_alMsgTypeList.Add(iDict.DocumentElement["MESSAGES"].ChildNodes[i]["TYPE"].InnerText, iDict.DocumentElement["MESSAGES"].ChildNodes[i]["TMP"].InnerText );
 				}
 			}
 		}
