@@ -63,6 +63,12 @@ namespace ed2tests
             Out("user1", "a1.XML", "Привет");
             Out("user1", "a2.XML", "second");
             File.WriteAllText("data/user1/OUT/bad.ZIP", "not an archive");
+            using (var zip = new ICSharpCode.SharpZipLib.Zip.ZipOutputStream(File.Create("data/user1/OUT/pack.ZIP")))
+            {
+                zip.PutNextEntry(new ICSharpCode.SharpZipLib.Zip.ZipEntry("docs/a3.XML"));
+                byte[] doc = Encoding.UTF8.GetBytes("<?xml version=\"1.0\"?><Doc><Body>zipped</Body></Doc>");
+                zip.Write(doc, 0, doc.Length);
+            }
             exchange.currentUser = 0;
             exchange.ReadOutAndSend();
             // With backups off, an archive that does not unpack stays where it was.
@@ -71,7 +77,7 @@ namespace ed2tests
             Assert.That(exchange.CheckList(), Is.True);
             exchange.GetDocsAndWriteIn();
             string[] got = Directory.GetFiles("data/user2/IN");
-            Assert.That(got.Length, Is.EqualTo(2));
+            Assert.That(got.Length, Is.EqualTo(3));
             Assert.That(got.Select(File.ReadAllText).Any(t => t.Contains("Привет")));
             Assert.That(Directory.GetFiles(Path.Combine(store, "user2")), Is.Empty);
         }

@@ -746,7 +746,7 @@ namespace ed2service
                     tmpEntry = Path.GetFileName(theEntry.Name);
                     if (tmpEntry != String.Empty)
                     {
-                        newFile = folder + zipFileCont.ToString() + "_" + DateTime.Now.Ticks.ToString() + "_" + theEntry.Name;
+                        newFile = folder + zipFileCont.ToString() + "_" + DateTime.Now.Ticks.ToString() + "_" + tmpEntry;
                         "UNZIP: {0}".Log(newFile);
                         using (streamWriter = File.Create(newFile))
                         {
