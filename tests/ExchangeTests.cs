@@ -95,25 +95,27 @@ namespace ed2tests
         }
 
         [Test]
-        public void ServiceSettingsLoadPastBadValuesAndWithoutDeclaration()
+        public void SettingsLoadPastBadValuesAndWithoutDeclaration()
         {
-            var cfg = SvcConfig.Instance;
             string text = File.ReadAllText(Path.Combine(Bin, "settings.xml"));
             text = text.Substring(text.IndexOf("<SETTINGS>")).Replace("<TIMEOUT>10000", "<TIMEOUT>ten").Replace("<NAME>user1</NAME>", "");
-            File.WriteAllText(Path.Combine(work, "svc_settings.xml"), text);
-            cfg.m_SettingFileName = Path.Combine(work, "svc_settings.xml");
-            cfg.m_bUseZip = false;
+            File.WriteAllText(Path.Combine(work, "bad_settings.xml"), text);
+            SvcConfig.Instance.m_SettingFileName = AgentConfig.Instance.settingFileName = Path.Combine(work, "bad_settings.xml");
+            SvcConfig.Instance.m_bUseZip = AgentConfig.Instance.useZip = false;
             try
             {
-                cfg.LoadSettings();
-                Assert.That(cfg.timeOut, Is.EqualTo(10000));
-                Assert.That(cfg.m_bUseZip, Is.True);
-                Assert.That(cfg.m_alUsers.Cast<svc::ed2sender.edUser>().Select(u => u.userName), Is.EqualTo(new[] { "user2", "user3" }));
+                SvcConfig.Instance.LoadSettings();
+                AgentConfig.Instance.LoadSettings();
+                Assert.That(new[] { SvcConfig.Instance.timeOut, AgentConfig.Instance.timeOut }, Is.EqualTo(new[] { 10000, 10000 }));
+                Assert.That(SvcConfig.Instance.m_bUseZip && AgentConfig.Instance.useZip, Is.True);
+                Assert.That(SvcConfig.Instance.m_alUsers.Cast<svc::ed2sender.edUser>().Select(u => u.userName), Is.EqualTo(new[] { "user2", "user3" }));
+                Assert.That(AgentConfig.Instance.userList.Select(u => u.userName), Is.EqualTo(new[] { "user2", "user3" }));
             }
             finally
             {
-                cfg.m_SettingFileName = Path.Combine(Bin, "settings.xml");
-                cfg.LoadSettings();
+                SvcConfig.Instance.m_SettingFileName = AgentConfig.Instance.settingFileName = Path.Combine(Bin, "settings.xml");
+                SvcConfig.Instance.LoadSettings();
+                AgentConfig.Instance.LoadSettings();
             }
         }
 
@@ -169,29 +171,6 @@ namespace ed2tests
             Assert.That(Directory.GetFiles("data/user2/IN", "*.xml").Length, Is.EqualTo(1));
             Assert.That(Directory.GetFiles(Path.Combine(store, "user2")), Is.Empty);
             Assert.That(File.ReadAllText(Path.Combine(work, "agent.log")), Does.Not.Contain("Ошибка при формировании запроса"));
-        }
-
-        [Test]
-        public void AgentSettingsLoadPastBadValuesAndWithoutDeclaration()
-        {
-            var cfg = AgentConfig.Instance;
-            string text = File.ReadAllText(Path.Combine(Bin, "settings.xml"));
-            text = text.Substring(text.IndexOf("<SETTINGS>")).Replace("<TIMEOUT>10000", "<TIMEOUT>ten").Replace("<NAME>user1</NAME>", "");
-            File.WriteAllText(Path.Combine(work, "agent_settings.xml"), text);
-            cfg.settingFileName = Path.Combine(work, "agent_settings.xml");
-            cfg.useZip = false;
-            try
-            {
-                cfg.LoadSettings();
-                Assert.That(cfg.timeOut, Is.EqualTo(10000));
-                Assert.That(cfg.useZip, Is.True);
-                Assert.That(cfg.userList.Select(u => u.userName), Is.EqualTo(new[] { "user2", "user3" }));
-            }
-            finally
-            {
-                cfg.settingFileName = Path.Combine(Bin, "settings.xml");
-                cfg.LoadSettings();
-            }
         }
 
         [Test]
