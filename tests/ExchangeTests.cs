@@ -120,21 +120,25 @@ namespace ed2tests
         }
 
         [Test]
-        public void ServiceUserWithUnknownOperatorLeavesTheOthersRunning()
+        public void UserWithUnknownOperatorLeavesTheOthersRunning()
         {
-            var exchange = new SvcExchange();
             var first = (svc::ed2sender.edUser)SvcConfig.Instance.m_alUsers[0];
-            first.edOperatorName = "UNKNOWN";
+            first.edOperatorName = AgentConfig.Instance.userList[0].edOperatorName = "UNKNOWN";
             first.edOperator = null;
-            Out("user2", "b1.XML", "two");
+            AgentConfig.Instance.userList[0].edOperator = null;
             try
             {
-                typeof(SvcExchange).GetMethod("MainProcedure", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(exchange, null);
+                Out("user2", "b1.XML", "two");
+                typeof(SvcExchange).GetMethod("MainProcedure", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(new SvcExchange(), null);
+                Assert.That(Directory.GetFiles("data/user2/OUT"), Is.Empty);
+                Out("user2", "b2.XML", "two");
+                typeof(AgentExchange).GetMethod("MainProcedure", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(new AgentExchange(Path.Combine(work, "agent.log")), null);
                 Assert.That(Directory.GetFiles("data/user2/OUT"), Is.Empty);
             }
             finally
             {
                 SvcConfig.Instance.LoadSettings();
+                AgentConfig.Instance.LoadSettings();
             }
         }
 

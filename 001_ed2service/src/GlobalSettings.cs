@@ -48,11 +48,10 @@ namespace ed2service
             {
                 EdOperator edOp = edOperatorList.GetOperatorByName(((edUser)m_alUsers[nUserID]).edOperatorName);
 
-                // edOp is not checked for null. An operator name not found in operators.xml throws
-                // here instead of returning the text below.
-                return edOp.currentURL + edOp.urlPoint;
+                // An operator name not found in operators.xml gets the text below.
+                if (edOp != null) return edOp.currentURL + edOp.urlPoint;
             }
-            else return "ED2 server not found";
+            return "ED2 server not found";
         }
 
         //Increase error attempt count of ED2 server
@@ -62,9 +61,9 @@ namespace ed2service
             {
                 // The ref argument refreshes the user's edOperator from the list before the count
                 // is touched. The counter therefore lives on whatever object that call leaves in
-                // the user.
-                edOperatorList.GetOperatorByName(((edUser)m_alUsers[nUserID]).edOperatorName, ref (((edUser)m_alUsers[nUserID]).edOperator));
-                ((edUser)m_alUsers[nUserID]).edOperator.errorConnectionCount++;
+                // the user. An operator missing from operators.xml has no counter to change.
+                if (edOperatorList.GetOperatorByName(((edUser)m_alUsers[nUserID]).edOperatorName, ref (((edUser)m_alUsers[nUserID]).edOperator)))
+                    ((edUser)m_alUsers[nUserID]).edOperator.errorConnectionCount++;
             }
         }
 

@@ -93,18 +93,18 @@ namespace ed2sender
     
     /// <summary>
     /// The user's current operator URL is joined with its endpoint. When the user has no operator,
-    /// a fixed text comes back instead of a URL, so callers cannot tell the two cases apart by
-    /// type. An out-of-range nUserID throws.
+    /// or one missing from operators.xml, a fixed text comes back instead of a URL, so callers
+    /// cannot tell the two cases apart by type. An out-of-range nUserID throws.
     /// </summary>
     public string GetCurrentED2Server(int nUserID)
     {
         if (((edUser) userList[nUserID]).edOperatorName != "")
         {
             EdOperator edOperator = edOperatorList.GetOperatorByName(((edUser) userList[nUserID]).edOperatorName);
-            return edOperator.currentURL + edOperator.urlPoint;
+            if (edOperator != null)
+              return edOperator.currentURL + edOperator.urlPoint;
         }
-        else
-          return "ED2 server not found";
+        return "ED2 server not found";
       
     }
     
@@ -114,9 +114,9 @@ namespace ed2sender
         {
             // The lookup refreshes the user's edOperator reference before the counter is touched.
             // That way the count belongs to the operator currently named in the settings, not to
-            // an operator assigned earlier.
-            edOperatorList.GetOperatorByName(((edUser) userList[nUserID]).edOperatorName, ref ((edUser) userList[nUserID]).edOperator);
-            ((edUser) userList[nUserID]).edOperator.errorConnectionCount += 1;
+            // an operator assigned earlier. An operator missing from operators.xml has no counter.
+            if (edOperatorList.GetOperatorByName(((edUser) userList[nUserID]).edOperatorName, ref ((edUser) userList[nUserID]).edOperator))
+              ((edUser) userList[nUserID]).edOperator.errorConnectionCount += 1;
         }
     }
     

@@ -163,7 +163,8 @@ namespace ed2sender
 
 		/// <summary>
 		/// Rebuilds the whole file from the fields. The element order only needs the declaration
-		/// first, because LoadSettings finds the root at Item(1) and the other elements by name.
+		/// first, because the appends below find the root at Item(1); LoadSettings finds the
+		/// elements by name.
 		/// </summary>
 		public void SaveSettings()
 		{
@@ -442,8 +443,9 @@ namespace ed2sender
 		}
 
         /// <summary>
-        /// nUserID is an index into m_alUsers. A user with no operator gets the literal text "ED2
-        /// server not found" instead of a URL, so callers receive a string in both cases.
+        /// nUserID is an index into m_alUsers. A user with no operator, or one missing from
+        /// operators.xml, gets the literal text "ED2 server not found" instead of a URL, so callers
+        /// receive a string in both cases.
         /// </summary>
         public string GetCurrentED2Server(int nUserID)
         {
@@ -452,23 +454,24 @@ namespace ed2sender
                 EdOperator eOper = edOperatorList.GetOperatorByName(((edUser)m_alUsers[nUserID]).edOperatorName);
                 // The address is the operator's current URL followed by its urlPoint suffix. It
                 // changes after ChangeED2Server advances the URL.
-                return eOper.currentURL + eOper.urlPoint;
+                if (eOper != null)
+                    return eOper.currentURL + eOper.urlPoint;
             }
-            else
-                return "ED2 server not found";
+            return "ED2 server not found";
         }
 
 
         /// <summary>
         /// Passing edOperator by ref stores the found operator on the user. The failure count is
-        /// then kept on that object between calls. A user with no operator name is ignored.
+        /// then kept on that object between calls. A user with no operator name, or one missing from
+        /// operators.xml, is ignored.
         /// </summary>
         public void increaseServerAttemtCount(int nUserID)
         {
             if (((edUser)m_alUsers[nUserID]).edOperatorName != "")
             {
-                EdOperator eOper = edOperatorList.GetOperatorByName(((edUser)m_alUsers[nUserID]).edOperatorName, ref ((edUser)m_alUsers[nUserID]).edOperator);
-                ((edUser)m_alUsers[nUserID]).edOperator.errorConnectionCount++;
+                if (edOperatorList.GetOperatorByName(((edUser)m_alUsers[nUserID]).edOperatorName, ref ((edUser)m_alUsers[nUserID]).edOperator))
+                    ((edUser)m_alUsers[nUserID]).edOperator.errorConnectionCount++;
             }
         }
 
