@@ -1,6 +1,6 @@
 /*
  * Stand-in for the outside TaskbarNotifier popup control, which no package registry serves.
- * Only the members that 002_ed2sender/src/ed2service.cs calls: a borderless topmost form in the
+ * Only the members that ed2sender/ed2service.cs calls: a borderless topmost form in the
  * corner of the screen that draws the background and close bitmaps, the title and the content,
  * raises TitleClick, ContentClick and CloseClick on a click in their areas, and hides itself once
  * timeToShow + timeToStay milliseconds have passed.
