@@ -98,9 +98,9 @@ namespace ed2sender
     /// </summary>
     public string GetCurrentED2Server(int nUserID)
     {
-        if (((edUser) userList[nUserID]).edOperatorName != "")
+        if (userList[nUserID].edOperatorName != "")
         {
-            EdOperator edOperator = edOperatorList.GetOperatorByName(((edUser) userList[nUserID]).edOperatorName);
+            EdOperator edOperator = edOperatorList.GetOperatorByName(userList[nUserID].edOperatorName);
             if (edOperator != null)
               return edOperator.currentURL + edOperator.urlPoint;
         }
@@ -110,32 +110,32 @@ namespace ed2sender
     
     public void increaseServerAttemtCount(int nUserID)
     {
-        if (((edUser) userList[nUserID]).edOperatorName != "")
+        if (userList[nUserID].edOperatorName != "")
         {
             // The lookup refreshes the user's edOperator reference before the counter is touched.
             // That way the count belongs to the operator currently named in the settings, not to
             // an operator assigned earlier. An operator missing from operators.xml has no counter.
-            if (edOperatorList.GetOperatorByName(((edUser) userList[nUserID]).edOperatorName, ref ((edUser) userList[nUserID]).edOperator))
-              ((edUser) userList[nUserID]).edOperator.errorConnectionCount += 1;
+            if (edOperatorList.GetOperatorByName(userList[nUserID].edOperatorName, ref userList[nUserID].edOperator))
+              userList[nUserID].edOperator.errorConnectionCount += 1;
         }
     }
     
     public void clearServerAttemtCount(int nUserID)
     {
-        if (((edUser) userList[nUserID]).edOperatorName != "")
+        if (userList[nUserID].edOperatorName != "")
         {
-            edOperatorList.GetOperatorByName(((edUser) userList[nUserID]).edOperatorName, ref ((edUser) userList[nUserID]).edOperator);
+            edOperatorList.GetOperatorByName(userList[nUserID].edOperatorName, ref userList[nUserID].edOperator);
             
-            ((edUser) userList[nUserID]).edOperator.errorConnectionCount = 0;
+            userList[nUserID].edOperator.errorConnectionCount = 0;
         }
     }
     public void ChangeED2Server(int nUserID)
     {
-        if (((edUser) userList[nUserID]).edOperatorName != "")
+        if (userList[nUserID].edOperatorName != "")
         {
-            edOperatorList.GetOperatorByName(((edUser) userList[nUserID]).edOperatorName, ref ((edUser) userList[nUserID]).edOperator);
+            edOperatorList.GetOperatorByName(userList[nUserID].edOperatorName, ref userList[nUserID].edOperator);
           
-            ((edUser) userList[nUserID]).edOperator.GetNextUrl();
+            userList[nUserID].edOperator.GetNextUrl();
         }
     }
     
@@ -147,15 +147,15 @@ namespace ed2sender
     {
         try
         {
-            if (((edUser) userList[nUserID]).edOperatorName != "")
+            if (userList[nUserID].edOperatorName != "")
             {
-                edOperatorList.GetOperatorByName(((edUser) userList[nUserID]).edOperatorName, ref ((edUser) userList[nUserID]).edOperator);
+                edOperatorList.GetOperatorByName(userList[nUserID].edOperatorName, ref userList[nUserID].edOperator);
                 
                 // A switch is requested only when the error count is strictly greater than
                 // maxAttempt and the operator has a second URL. For example, with maxAttempt 3 the
                 // fifth consecutive failure returns 1, since the counter reaches 4 there. With a
                 // single URL the result is always 0.
-                if ((((edUser)userList[nUserID]).edOperator.errorConnectionCount > ((edUser)userList[nUserID]).edOperator.maxAttempt) && ((edUser)userList[nUserID]).edOperator.urlList.Count > 1)
+                if ((userList[nUserID].edOperator.errorConnectionCount > userList[nUserID].edOperator.maxAttempt) && userList[nUserID].edOperator.urlList.Count > 1)
                     return 1;
                 else
                     return 0;
@@ -434,28 +434,28 @@ namespace ed2sender
         
         node = xdoc.CreateElement("","USER","");
         XmlNode subNode = xdoc.CreateElement("","NAME","");
-        subNode.InnerText = ((edUser)userList[i]).userName.Trim();
+        subNode.InnerText = userList[i].userName.Trim();
         node.AppendChild(subNode);
         subNode = xdoc.CreateElement("","PASSW","");
-        subNode.InnerText = ((edUser)userList[i]).userPassword.Trim();
+        subNode.InnerText = userList[i].userPassword.Trim();
         node.AppendChild(subNode);
         subNode = xdoc.CreateElement("","NOTACTIVE","");
-        subNode.InnerText = ((edUser)userList[i]).isActiveUser.ToString();
+        subNode.InnerText = userList[i].isActiveUser.ToString();
         node.AppendChild(subNode);
         subNode = xdoc.CreateElement("","INPATH","");
-        subNode.InnerText =((edUser)userList[i]).inputFolder;
+        subNode.InnerText =userList[i].inputFolder;
         node.AppendChild(subNode);
         subNode = xdoc.CreateElement("","OUTPATH","");
-        subNode.InnerText =((edUser)userList[i]).outputPath;
+        subNode.InnerText =userList[i].outputPath;
         node.AppendChild(subNode);
         subNode = xdoc.CreateElement("","OPERATOR","");
-        subNode.InnerText = ((edUser)userList[i]).edOperatorName;
+        subNode.InnerText = userList[i].edOperatorName;
         node.AppendChild(subNode);
         subNode = xdoc.CreateElement("", "PARTIPIANTID", "");
-        subNode.InnerText = ((edUser)userList[i]).partipiantId.Trim();
+        subNode.InnerText = userList[i].partipiantId.Trim();
         node.AppendChild(subNode);
         subNode = xdoc.CreateElement("","DESCRIPTION","");
-        subNode.InnerText = ((edUser)userList[i]).description;
+        subNode.InnerText = userList[i].description;
         node.AppendChild(subNode);
         
         usersNode.AppendChild(node);
@@ -512,20 +512,20 @@ namespace ed2sender
       {
         n_iSettings.dataGridViewUsers.Rows.Add(
           n_iSettings.imageList.Images["user"],
-          ((edUser)userList[i]).description,
+          userList[i].description,
           "",
-          ((edUser)userList[i]).userName,
-          ((edUser)userList[i]).userPassword,
-          ((edUser)userList[i]).partipiantId,
-          ((edUser)userList[i]).isActiveUser,
-          edOperatorList.GetLKText(((edUser)userList[i]).edOperatorName),
-          ((edUser)userList[i]).PackageCnt,
-          ((edUser)userList[i]).inputFolder,
+          userList[i].userName,
+          userList[i].userPassword,
+          userList[i].partipiantId,
+          userList[i].isActiveUser,
+          edOperatorList.GetLKText(userList[i].edOperatorName),
+          userList[i].PackageCnt,
+          userList[i].inputFolder,
           "",
-          ((edUser)userList[i]).outputPath,
+          userList[i].outputPath,
           "",
           n_iSettings.imageList.Images["server"],
-          ((edUser)userList[i]).edOperatorName
+          userList[i].edOperatorName
         );
       }
       
@@ -599,7 +599,7 @@ namespace ed2sender
         userList.Add( new edUser
           {
             userName = n_iSettings.dataGridViewUsers["loginColumn",i].Value.ToString().Trim(),
-            userPassword = n_iSettings.dataGridViewUsers["procidColumn",i].Value.ToString().Trim(),
+            userPassword = n_iSettings.dataGridViewUsers["passwordColumn",i].Value.ToString().Trim(),
             isActiveUser = (bool)n_iSettings.dataGridViewUsers["isActiveColumn",i].Value,
             inputFolder = IncludeTrBackslash(n_iSettings.dataGridViewUsers["inputFolderColumn",i].Value.ToString().Trim()),
             outputPath = IncludeTrBackslash(n_iSettings.dataGridViewUsers["outputFolderColumn",i].Value.ToString().Trim()),

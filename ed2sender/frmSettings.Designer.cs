@@ -121,7 +121,7 @@ namespace ed2sender
             this.dataGridViewUsers.Columns.Add(new System.Windows.Forms.DataGridViewTextBoxColumn { Name = "description", HeaderText = "Описание" });
             this.dataGridViewUsers.Columns.Add(new System.Windows.Forms.DataGridViewTextBoxColumn { Name = "separatorColumn", HeaderText = "" });
             this.dataGridViewUsers.Columns.Add(new System.Windows.Forms.DataGridViewTextBoxColumn { Name = "loginColumn", HeaderText = "Логин" });
-            this.dataGridViewUsers.Columns.Add(new System.Windows.Forms.DataGridViewTextBoxColumn { Name = "procidColumn", HeaderText = "Пароль" });
+            this.dataGridViewUsers.Columns.Add(new System.Windows.Forms.DataGridViewTextBoxColumn { Name = "passwordColumn", HeaderText = "Пароль" });
             this.dataGridViewUsers.Columns.Add(new System.Windows.Forms.DataGridViewTextBoxColumn { Name = "partipiantID", HeaderText = "ParticipantID" });
             this.dataGridViewUsers.Columns.Add(new System.Windows.Forms.DataGridViewCheckBoxColumn { Name = "isActiveColumn", HeaderText = "Активен" });
             this.dataGridViewUsers.Columns.Add(new System.Windows.Forms.DataGridViewLinkColumn { Name = "lkColumn", HeaderText = "" });

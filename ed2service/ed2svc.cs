@@ -33,15 +33,15 @@ namespace ed2service
 
             Config.Instance.LoadSettings();
             
-            src = new ed2service();
+            exchange = new ed2service();
 
-            src.timer.Enabled = true;
+            exchange.timer.Enabled = true;
         }
-        ed2service src;
+        ed2service exchange;
         protected override void OnStop()
         {
-            src.timer.Enabled = false;
-            src = null;
+            exchange.timer.Enabled = false;
+            exchange = null;
             "Остановка службы".Log();
         }
 

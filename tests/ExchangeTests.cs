@@ -149,7 +149,7 @@ namespace ed2tests
             var start = typeof(svc::ed2service.ed2svc).GetMethod("OnStart", BindingFlags.Instance | BindingFlags.NonPublic);
             var stop = typeof(svc::ed2service.ed2svc).GetMethod("OnStop", BindingFlags.Instance | BindingFlags.NonPublic);
             start.Invoke(service, new object[] { new string[0] });
-            var src = (SvcExchange)typeof(svc::ed2service.ed2svc).GetField("src", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(service);
+            var src = (SvcExchange)typeof(svc::ed2service.ed2svc).GetField("exchange", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(service);
             Assert.That(src.timer.Enabled, Is.True);
             stop.Invoke(service, null);
             Assert.That(src.timer.Enabled, Is.False);
@@ -189,7 +189,7 @@ namespace ed2tests
                 form.dataGridViewUsers["description", 0].Value = "Edited";
                 int row = form.dataGridViewUsers.Rows.Add();
                 form.dataGridViewUsers["loginColumn", row].Value = "user4";
-                form.dataGridViewUsers["procidColumn", row].Value = "pass4";
+                form.dataGridViewUsers["passwordColumn", row].Value = "pass4";
                 form.dataGridViewUsers["isActiveColumn", row].Value = false;
                 form.dataGridViewUsers["inputFolderColumn", row].Value = "data/user4/IN";
                 form.dataGridViewUsers["outputFolderColumn", row].Value = "data/user4/OUT";
