@@ -167,14 +167,14 @@ namespace ed2sender
             try
             {
                 zipFile = new ZipInputStream(System.IO.File.OpenRead(isFname));
-                ZipEntry queueItem = null;
-                while ((queueItem = zipFile.GetNextEntry()) != null)
+                ZipEntry entry = null;
+                while ((entry = zipFile.GetNextEntry()) != null)
                 {
                     // zipFileCnt is never reset, so the prefix keeps growing across archives and
                     // runs; together with the tick count it keeps unpacked names unique within the
                     // outgoing folder.
                     zipFileCnt++;
-                    string fileName = System.IO.Path.GetFileName(queueItem.Name);
+                    string fileName = System.IO.Path.GetFileName(entry.Name);
                     // create files
                     if (fileName != string.Empty)
                     {
@@ -390,12 +390,8 @@ namespace ed2sender
                     if (strPHPSESSIONID.Length > 10)
                     {
                         // The session id is the text between the first "=" and the first ";" of
-                        // the header. For "PHPSESSID=abc123; path=/" the start is 10 and the
-                        // length is (19 - 1) - 9 = 9, giving "abc123; p"... no: the length counts
-                        // from "=" to just before ";", so 19 - 1 - 9 = 9 characters from index 10
-                        // would overrun; with "=" at 9 and ";" at 16 the length is 6 and the
-                        // result is "abc123". A header without ";" makes the length negative and
-                        // Substring throws.
+                        // the header: "PHPSESSID=abc123; path=/" gives "abc123". A header without
+                        // ";" makes the length negative and Substring throws.
                         sessionID = strPHPSESSIONID.Substring(strPHPSESSIONID.IndexOf("=") + 1, (strPHPSESSIONID.IndexOf(";") - 1) - strPHPSESSIONID.IndexOf("="));
                         WriteLog("Открыта сессия");
                     }
@@ -435,7 +431,7 @@ namespace ed2sender
             if (useZip)
                 data = zipText(readData);
             else
-                data = System.Text.Encoding.GetEncoding(65001).GetBytes(readData);
+                data = System.Text.Encoding.UTF8.GetBytes(readData);
 
             // ContentLength must be set before GetRequestStream; the body is the UTF-8 text or its
             // gzip form.
@@ -878,7 +874,7 @@ namespace ed2sender
 
                         currentUser = i;
 
-                        WriteLog("Адрес сервера: {0}".FormatWith(new object[] { Config.Instance.GetCurrentED2Server(currentUser) }));
+                        WriteLog("Адрес сервера: {0}".FormatWith(Config.Instance.GetCurrentED2Server(currentUser)));
                         WriteLog("Загрузка данных {0} по логину [{1}]".FormatWith(curUser.description.ToUpper(), curUser.userName));
 
                         // Посылаем из исходящей папки
@@ -933,15 +929,14 @@ namespace ed2sender
             foreach (FileInfo fi in fis)
             {
                 this.currentNotifFile = Config.Instance.userList[currentUser].inputFolder + fi.Name;
-                StreamReader m_sStreamReader = new StreamReader(this.currentNotifFile, Encoding.GetEncoding(1251));
+                StreamReader reader = new StreamReader(this.currentNotifFile, Encoding.GetEncoding(1251));
 
-                string strContent = m_sStreamReader.ReadToEnd();
-                string strRePLAY = this.currentNotifText = strContent;
-                m_sStreamReader.Close();
+                this.currentNotifText = reader.ReadToEnd();
+                reader.Close();
 
                 // An empty announcement file is never shown or deleted, so it is read again on
                 // every run; the next file is looked at instead.
-                if (strRePLAY.Length > 0)
+                if (this.currentNotifText.Length > 0)
                 {
                     if (this.taskbarNotifier1.InvokeRequired)
                         this.taskbarNotifier1.Invoke(new MyNotifDelegate(this.ShowEdMSGNotif), new object[] { "Прочитать сообщение" });

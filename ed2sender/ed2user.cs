@@ -31,7 +31,7 @@ namespace ed2sender
 			m_sUserPassword		= n_sUserPassword;
 			m_bIsActive			= n_bIsActive;
 			m_sOutFolder		= n_sOutFolder;
-			m_sInFolder			= n_sInFolder;;
+			m_sInFolder			= n_sInFolder;
 			m_sMailSender		= n_sMailSender;
 			m_bIsSMSActive		= n_bIsSMSActive;
 			m_iSMSSendTimeOut	= n_iSMSSendTimeOut;
