@@ -213,10 +213,8 @@ namespace ed2service
                 if (xdoc.DocumentElement["SHOWPOPUP"] != null) m_bShowPopup = ParseSetting(xdoc.DocumentElement["SHOWPOPUP"], m_bShowPopup, bool.Parse);
                 if (xdoc.DocumentElement["USELOG"] != null) m_bUseLog = ParseSetting(xdoc.DocumentElement["USELOG"], m_bUseLog, bool.Parse);
                 if (xdoc.DocumentElement["USENTLM"] != null) m_bUseNTLM = ParseSetting(xdoc.DocumentElement["USENTLM"], m_bUseNTLM, bool.Parse);
-                // INFOLDER is stored in m_OutFolder and OUTFOLDER in m_InFolder; readers must use
-                // them that way.
-                if (xdoc.DocumentElement["INFOLDER"] != null) m_OutFolder = xdoc.DocumentElement["INFOLDER"].InnerText;
-                if (xdoc.DocumentElement["OUTFOLDER"] != null) m_InFolder = xdoc.DocumentElement["OUTFOLDER"].InnerText;
+                if (xdoc.DocumentElement["INFOLDER"] != null) m_InFolder = xdoc.DocumentElement["INFOLDER"].InnerText;
+                if (xdoc.DocumentElement["OUTFOLDER"] != null) m_OutFolder = xdoc.DocumentElement["OUTFOLDER"].InnerText;
                 if (xdoc.DocumentElement["USEZIP"] != null) m_bUseZip = ParseSetting(xdoc.DocumentElement["USEZIP"], m_bUseZip, bool.Parse);
                 if (xdoc.DocumentElement["SHOWEDMSG"] != null) m_bShowEdMSG = ParseSetting(xdoc.DocumentElement["SHOWEDMSG"], m_bShowEdMSG, bool.Parse);
                 if (xdoc.DocumentElement["USEMAILSERVER"] != null) m_bUseMailServer = ParseSetting(xdoc.DocumentElement["USEMAILSERVER"], m_bUseMailServer, bool.Parse);

@@ -23,11 +23,9 @@ namespace ed2service
             {
                 XmlDocument xml = new XmlDocument();
                 xml.Load(fileName);
-                XmlNode operatorNode;
 
-                foreach (XmlNode item in xml["EDOPERATORS"].ChildNodes)
+                foreach (XmlNode operatorNode in xml["EDOPERATORS"].ChildNodes)
                 {
-                    operatorNode = item;
                     EdOperator currentOperator = new EdOperator();
                     currentOperator.name = operatorNode["NAME"].InnerText;
                     currentOperator.urlPoint = operatorNode["URLPOINT"].InnerText;

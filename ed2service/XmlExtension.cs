@@ -42,9 +42,9 @@ namespace ed2service
         {
             if (value == "")
             {
-                var noda1 = x.SelectSingleNode("//*[local-name()='" + node + "']");
-                if (noda1 != null)
-                    noda1.ParentNode.RemoveChild(noda1);
+                var element = x.SelectSingleNode("//*[local-name()='" + node + "']");
+                if (element != null)
+                    element.ParentNode.RemoveChild(element);
             }
             else x.set(node, value);
         }

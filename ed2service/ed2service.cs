@@ -18,7 +18,7 @@ namespace ed2service
         public int sendCnt;
         public int loadCnt;
         
-        private int zipFileCont = 0;
+        private int zipFileCnt = 0;
 
         public bool m_bAccumSendLoadInfo;
         
@@ -41,7 +41,7 @@ namespace ed2service
                 {
                     Config.Instance.receivePeriod = 10;
                 }
-                timer.Interval = (double)(Config.Instance.receivePeriod * 1000);
+                timer.Interval = Config.Instance.receivePeriod * 1000;
             }
         }
 
@@ -298,10 +298,10 @@ namespace ed2service
             }
             else
             {
-                sourceArray = Encoding.GetEncoding(65001).GetBytes(body);
+                sourceArray = Encoding.UTF8.GetBytes(body);
             }
 
-            req.ContentLength = (long)sourceArray.Length;
+            req.ContentLength = sourceArray.Length;
             try
             {
                 Stream requestStream = req.GetRequestStream();
@@ -742,11 +742,11 @@ namespace ed2service
                 FileStream streamWriter;
                 while ((theEntry = s.GetNextEntry()) != null)
                 {
-                    zipFileCont++;
+                    zipFileCnt++;
                     tmpEntry = Path.GetFileName(theEntry.Name);
                     if (tmpEntry != String.Empty)
                     {
-                        newFile = folder + zipFileCont.ToString() + "_" + DateTime.Now.Ticks.ToString() + "_" + tmpEntry;
+                        newFile = folder + zipFileCnt.ToString() + "_" + DateTime.Now.Ticks.ToString() + "_" + tmpEntry;
                         "UNZIP: {0}".Log(newFile);
                         using (streamWriter = File.Create(newFile))
                         {
