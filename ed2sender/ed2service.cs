@@ -52,8 +52,8 @@ namespace ed2sender
 
         #region "External Functions"
 
-        private delegate void MyDelegate(string value);
-        private delegate void MyNotifDelegate(string value);
+        private delegate void WriteTextDelegate(string value);
+        private delegate void ShowNotifDelegate(string value);
 
         public void StartObserv()
         {
@@ -939,7 +939,7 @@ namespace ed2sender
                 if (this.currentNotifText.Length > 0)
                 {
                     if (this.taskbarNotifier1.InvokeRequired)
-                        this.taskbarNotifier1.Invoke(new MyNotifDelegate(this.ShowEdMSGNotif), new object[] { "Прочитать сообщение" });
+                        this.taskbarNotifier1.Invoke(new ShowNotifDelegate(this.ShowEdMSGNotif), new object[] { "Прочитать сообщение" });
                     else
                         ShowEdMSGNotif("Прочитать сообщение");
                     this.showNotifyWindow = true;
@@ -980,7 +980,7 @@ namespace ed2sender
                 if (txtErrList != null)
                 {
                     if (this.txtErrList.InvokeRequired)
-                        this.txtErrList.Invoke(new MyDelegate(this.WriteTextToMainFormThead), new object[] { "\r\n" });
+                        this.txtErrList.Invoke(new WriteTextDelegate(this.WriteTextToMainFormThead), new object[] { "\r\n" });
                     else
                         WriteTextToMainFormThead("\r\n");
                 }
@@ -995,7 +995,7 @@ namespace ed2sender
                     {
                         try
                         {
-                            this.txtErrList.Invoke(new MyDelegate(this.WriteTextToMainFormThead), new object[] { DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss") + "    " + nStr + "\r\n" });
+                            this.txtErrList.Invoke(new WriteTextDelegate(this.WriteTextToMainFormThead), new object[] { DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss") + "    " + nStr + "\r\n" });
                         }
                         catch
                         {
