@@ -544,7 +544,7 @@ namespace ed2service
 
                     // Pipes the stream to a higher level stream reader with the required encoding format. 
                     StreamReader readStream = new StreamReader(receiveStream);
-                    string res2 = readStream.ReadToEnd();
+                    string document = readStream.ReadToEnd();
 
                     //имя файла и путь к нему
                     StreamWriter sw;
@@ -559,7 +559,7 @@ namespace ed2service
                         sw =
                                 new StreamWriter(((edUser)Config.Instance.m_alUsers[currentUser]).inputFolder + fileName, false);
                     }
-                    sw.Write(res2);
+                    sw.Write(document);
                     sw.Close();
                     if (Config.Instance.m_bBackUpMessages)
                     {
